@@ -1,0 +1,86 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+
+namespace aPlayer2
+{
+    /// <summary>
+    /// Collects a directory tree under BasePath; BuildFolderList must run before BuildFileList,
+    /// since file gathering reads only FolderList.
+    /// </summary>
+    public class FileUtil
+    {
+        private string BasePath = string.Empty;
+
+        public List<string> FileList = new List<string>();
+        public List<DirectoryInfo> FolderList = new List<DirectoryInfo>();
+
+        public FileUtil(string srcPath)
+        {
+            this.BasePath = srcPath;
+        }
+
+        private void AddFiles(DirectoryInfo srcPath)
+        {
+            try
+            {
+                // The srcPath argument is ignored; files come only from folders already in
+                // FolderList. One unreadable folder stops gathering for all later folders.
+                foreach (DirectoryInfo info in this.FolderList)
+                {
+                    foreach (FileInfo info2 in info.GetFiles())
+                    {
+                        this.FileList.Add(info2.FullName);
+                    }
+                }
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
+        }
+
+        private void AddFolders(DirectoryInfo srcPath)
+        {
+            try
+            {
+                // The folder is added before listing its children, so a folder that denies access
+                // still appears in FolderList, but its subtree is skipped.
+                this.FolderList.Add(srcPath);
+                foreach (DirectoryInfo info in srcPath.GetDirectories())
+                {
+                    this.AddFolders(info);
+                }
+            }
+            catch (UnauthorizedAccessException)
+            {
+            }
+        }
+
+        public void BuildFileList()
+        {
+            // A path that is missing or names a file leaves both lists unchanged.
+            if (this.IsDir())
+            {
+                this.AddFiles(new DirectoryInfo(this.BasePath));
+            }
+        }
+
+        public void BuildFolderList()
+        {
+            if (this.IsDir())
+            {
+                this.AddFolders(new DirectoryInfo(this.BasePath));
+            }
+        }
+
+        public bool IsDir()
+        {
+            return Directory.Exists(this.BasePath);
+        }
+
+        public bool IsFile()
+        {
+            return File.Exists(this.BasePath);
+        }
+    }
+}
