@@ -457,6 +457,7 @@ namespace aPlayer2
             Normalize.setBypass(!Enabled);
 
             NormalizeEnabled = Enabled;
+            Properties.Settings.Default.NormalizeEnabled = Enabled;
 
             NormalizeLoaded();
         }

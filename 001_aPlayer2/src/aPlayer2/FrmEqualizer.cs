@@ -24,11 +24,11 @@ namespace aPlayer2
         private Label label8;
         private Label label9;
         private PictureBox pictureBox1;
-        private TrackBar trackBar1;
-        private TrackBar trackBar2;
-        private TrackBar trackBar3;
-        private TrackBar trackBar4;
-        private TrackBar trackBar5;
+        private System.Windows.Forms.TrackBar trackBar1;
+        private System.Windows.Forms.TrackBar trackBar2;
+        private System.Windows.Forms.TrackBar trackBar3;
+        private System.Windows.Forms.TrackBar trackBar4;
+        private System.Windows.Forms.TrackBar trackBar5;
 
         public frmEqualizer()
         {
@@ -97,11 +97,11 @@ namespace aPlayer2
 
         private void InitializeComponent()
         {
-            this.trackBar1 = new TrackBar();
-            this.trackBar2 = new TrackBar();
-            this.trackBar3 = new TrackBar();
-            this.trackBar4 = new TrackBar();
-            this.trackBar5 = new TrackBar();
+            this.trackBar1 = new System.Windows.Forms.TrackBar();
+            this.trackBar2 = new System.Windows.Forms.TrackBar();
+            this.trackBar3 = new System.Windows.Forms.TrackBar();
+            this.trackBar4 = new System.Windows.Forms.TrackBar();
+            this.trackBar5 = new System.Windows.Forms.TrackBar();
             this.label1 = new Label();
             this.label2 = new Label();
             this.label3 = new Label();

@@ -340,6 +340,11 @@ namespace aPlayer2
             CurrentPlaylist.AddFromPath(FilesBrowser.GetSelected());
         }
 
+        private void FilesBrowser_AddTrack(string Path)
+        {
+            CurrentPlaylist.AddFromPath(Path);
+        }
+
         private void BrowserCreatePlaylistToolStripMenuItem1_Click(object sender, EventArgs e)
         {
             CreatePlaylistFromListItem(FilesBrowser.GetSelected());
@@ -636,6 +641,7 @@ namespace aPlayer2
             {
                 FilesBrowser = new FileBrowser();
                 FilesBrowser.Status += new Action<string, int>(UpdateStatus);
+                FilesBrowser.AddTrack += new Action<string>(FilesBrowser_AddTrack);
                 FilesBrowser.ContextMenuStrip = contextMenuFileBrowser;
                 collapsableTabMain.AddPage("File Browser").Controls.Add(FilesBrowser);
                 FilesBrowser.LoadDirectory();
@@ -888,7 +894,7 @@ namespace aPlayer2
 
         private void FmodSystem_PausedTrack()
         {
-            buttonPlay.Text = FmodSystem.Pause ? "4" : ";";
+            buttonPlay.Caption = FmodSystem.Pause ? "4" : ";";
         }
 
         private void FmodSystem_ReverbLoaded()
@@ -898,7 +904,7 @@ namespace aPlayer2
 
         private void FmodSystem_StoppedTrack()
         {
-            buttonPlay.Text = "4";
+            buttonPlay.Caption = "4";
         }
 
         /// <summary>
@@ -944,7 +950,7 @@ namespace aPlayer2
             }
             else
             {
-                Properties.Settings.Default.PanelVisible = !splitContainerMain.Panel2Collapsed;
+                Properties.Settings.Default.PanelVisible = !splitContainerPlaylist.Panel2Collapsed;
                 Properties.Settings.Default.MainVisible = true;
                 Properties.Settings.Default.FormHeight = Height;
                 Properties.Settings.Default.FormWidth = Width;
@@ -1511,6 +1517,7 @@ namespace aPlayer2
             this.openFileLocationToolStripMenuItem.Name = "openFileLocationToolStripMenuItem";
             this.openFileLocationToolStripMenuItem.Size = new System.Drawing.Size(180, 22);
             this.openFileLocationToolStripMenuItem.Text = "Open File Location";
+            this.openFileLocationToolStripMenuItem.Click += new System.EventHandler(this.openLocationToolStripMenuItem_Click);
             // 
             // contextMenuFileBrowser
             // 
@@ -1574,6 +1581,7 @@ namespace aPlayer2
             this.splitContainerMain.Panel2.DragDrop += new System.Windows.Forms.DragEventHandler(this.splitContainerMain_Panel2_DragDrop);
             this.splitContainerMain.Panel2.DragEnter += new System.Windows.Forms.DragEventHandler(this.splitContainerMain_Panel2_DragEnter);
             this.splitContainerMain.Size = new System.Drawing.Size(739, 408);
+            this.splitContainerMain.SplitterDistance = global::aPlayer2.Properties.Settings.Default.SplitterWidth;
             this.splitContainerMain.TabIndex = 2;
             // 
             // collapsableTabMain
