@@ -182,7 +182,6 @@ namespace aPlayer2
             FileUtil fileUtility = new FileUtil(source);
             Add_To_Collection.ReportProgress(0, "Caching files");
             fileUtility.BuildFolderList();
-            fileUtility.BuildFileList();
 
             // The index only advances when nothing is removed, because Remove shifts the next
             // folder into slot i.
@@ -195,6 +194,10 @@ namespace aPlayer2
                 }
                 i++;
             }
+
+            // Files are listed from the folders kept, the ones counted below, so the last report
+            // is 100.
+            fileUtility.BuildFileList();
 
             // The parent of the scanned folder is stored with Parent = 0 so GetFolderID's
             // recursion stops there and every folder below it gets a real parent ID.
