@@ -206,8 +206,12 @@ namespace aPlayer2
             }
             
             // Reselects the Collection page, because each AddPage call above may have changed the
-            // selected page.
-            collapsableTabMain.SelectPage(collapsableTabMain.GetPage("Collection"));
+            // selected page. Selecting the page already shown would collapse the panel, and a
+            // hidden Collection page has nothing to select.
+            if (FilesCollection != null && collapsableTabMain.CurrentPage() != collapsableTabMain.GetPage("Collection"))
+            {
+                collapsableTabMain.SelectPage(collapsableTabMain.GetPage("Collection"));
+            }
 
             UpdateLastfmStatus();
 
@@ -1741,6 +1745,7 @@ namespace aPlayer2
             this.Top = global::aPlayer2.Properties.Settings.Default.FormY;
             this.Width = global::aPlayer2.Properties.Settings.Default.FormWidth;
             this.Height = global::aPlayer2.Properties.Settings.Default.FormHeight;
+            this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             this.Controls.Add(this.splitContainerMain);
             this.Controls.Add(this.statusStripMain);
             this.Controls.Add(this.menuStrip1);
