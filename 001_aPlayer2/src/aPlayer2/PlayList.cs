@@ -765,10 +765,10 @@ namespace aPlayer2
 		{
 			e.DrawDefault = true;
 			// Even rows are drawn in ControlLight and odd rows in the list's own colour.
-			if (e.Item.Index % 2 == 0) { // Alternate background color
-				e.Item.BackColor = Color.FromKnownColor(KnownColor.ControlLight);
-			} else {
-				e.Item.BackColor = this.BackColor;
+			// Under Mono setting BackColor repaints the item, so it is set only when it changes.
+			Color Back = e.Item.Index % 2 == 0 ? Color.FromKnownColor(KnownColor.ControlLight) : this.BackColor; // Alternate background color
+			if (e.Item.BackColor != Back) {
+				e.Item.BackColor = Back;
 			}
 		}
 		
