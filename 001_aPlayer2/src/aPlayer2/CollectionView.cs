@@ -57,7 +57,8 @@ namespace aPlayer2
                 items = new PlayListItem[Cache.Count];
                 foreach (PlayListItem item in Cache)
                 {
-                    items[i] = (PlayListItem)item.Clone();
+                    // Mono's ListViewItem.Clone makes a plain ListViewItem, so the copy is built.
+                    items[i] = new PlayListItem(item.Details, item.FileName);
                     i++;
                 }
             }
@@ -117,7 +118,7 @@ namespace aPlayer2
             int i = 0;
             foreach (int index in this.SelectedIndices)
             {
-                items[i] = (PlayListItem)Cache[index].Clone();
+                items[i] = new PlayListItem(Cache[index].Details, Cache[index].FileName);
                 i++;
             }
             return items;
@@ -211,6 +212,11 @@ namespace aPlayer2
                 RunFilter();
                 return;
             }
+
+            // Mono sizes the columns of a virtual list from its first row, so that row is built
+            // before the columns are sized.
+            if (AllItems.Length > 0)
+                Cache.Add(GetItem(0));
 
             BeginUpdate();
             VirtualListSize = AllItems.Length;

@@ -60,6 +60,10 @@ namespace aPlayer2
             Load_Collection.WorkerSupportsCancellation = true;
             Load_Collection.DoWork += Load_Collection_DoWork;
             Load_Collection.RunWorkerCompleted += Load_Collection_RunWorkerCompleted;
+
+            // The workers' Invoke needs this control's own handle: without it Mono runs the
+            // delegate on the worker thread, and the tree is then never painted.
+            CreateHandle();
         }
 
         void Load_Collection_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
@@ -407,11 +411,16 @@ namespace aPlayer2
         private void CheckForDeadFiles_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
         {
             this.Status("Checking existing files", -1);
+
+            // This check can end after the one for new files, so it reloads the cache as well.
+            Database.CacheFiles();
+            LoadCollection();
         }
 
         public void ClearCollection()
         {
             SqlCommand.Exec("DELETE FROM tabArtists; DELETE FROM tabAlbums; DELETE FROM tabArtistAlbums; DELETE FROM tabTracks; DELETE FROM tabFolders;");
+            Database.CacheFiles();
             LoadCollection();
         }
 
