@@ -295,7 +295,9 @@ namespace aPlayer2
         {
             if (Enabled)
             {
-                FadeTimer = new System.Timers.Timer(1);
+                // 100 steps of 20 ms fill the two seconds after the sync point; a 1 ms timer ran
+                // them in a tenth of a second on a system whose timers are that fine.
+                FadeTimer = new System.Timers.Timer(20);
                 FadeTimer.Elapsed += new ElapsedEventHandler(FadeTimer_Elapsed);
                 FadeTimer.AutoReset = true;
 
@@ -507,7 +509,7 @@ namespace aPlayer2
             float PlayVolume = 0;
 
             PlayingChannel.getVolume(ref PlayVolume);
-            // Each 1 ms tick lowers the outgoing channel by 0.01, so a fade from 1.0 takes about
+            // Each 20 ms tick lowers the outgoing channel by 0.01, so a fade from 1.0 takes about
             // 100 ticks; the incoming channel gets the remaining share of _Volume.
             if (PlayVolume > 0)
             {
@@ -668,9 +670,9 @@ namespace aPlayer2
         public static float GetEqualizerBand(int Band)
         {
             float Value = 0;
-            // Before the equalizer is first enabled the bands do not exist, so a neutral gain of 1
-            // is reported for every band.
-            if (EqualizerBand_1 == null) { return 1f; }
+            // Before the equalizer is first enabled the bands do not exist, so the saved gain that
+            // its first enable will apply is reported.
+            if (EqualizerBand_1 == null) { return (float)Properties.Settings.Default["EqualizerBand" + Band.ToString()]; }
 
             switch (Band)
             {

@@ -65,6 +65,8 @@ namespace aPlayer2
             // check.
             VisualizationType = (VisualizationTypes)Properties.Settings.Default.Visualization;
             SpectrumBands = Properties.Settings.Default.SpectrumBands;
+            // The menu built in InitializeComponent checked the count before the setting was read.
+            ContextMenu = GetMenu();
             // About ten repaints a second. The beat window and peak decay are counted in ticks.
             DisplayTimer.Interval = 100;
             DisplayTimer.Tick += new EventHandler(DisplayTimer_Tick);

@@ -2627,11 +2627,12 @@ namespace aPlayer2
                             NewProgressbar.Style = ProgressBarStyle.Continuous;
 
                             // Only the playback bar gets mouse handlers, which makes it the seek
-                            // bar; bars for other processes stay display-only.
+                            // bar; bars for other processes stay display-only. They are joined to
+                            // the hosted bar itself: Mono's host does not pass its mouse events on.
                             if (Process == "Playing")
                             {
-                                NewProgressbar.MouseDown += new MouseEventHandler(newProgressbar_MouseDown);
-                                NewProgressbar.MouseUp += new MouseEventHandler(newProgressbar_MouseUp);
+                                NewProgressbar.ProgressBar.MouseDown += delegate(object s, MouseEventArgs a) { newProgressbar_MouseDown(NewProgressbar, a); };
+                                NewProgressbar.ProgressBar.MouseUp += delegate(object s, MouseEventArgs a) { newProgressbar_MouseUp(NewProgressbar, a); };
                             }
 
                             statusStripMain.Items.Add(NewProgressbar);
