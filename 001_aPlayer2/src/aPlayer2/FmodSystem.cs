@@ -33,7 +33,9 @@ namespace aPlayer2
                 Decoder = new Process();
                 Decoder.StartInfo.UseShellExecute = false;
                 Decoder.StartInfo.WorkingDirectory = Application.StartupPath;
-                Decoder.StartInfo.FileName = "faad.exe";
+                // Mono looks for a bare name only in the current directory and the PATH, not beside
+                // the program as Windows does, so the decoder is named by its full path.
+                Decoder.StartInfo.FileName = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "faad.exe");
                 Decoder.StartInfo.Arguments = "-o \"" + OutputFileName + "\" \"" + InputFileName + "\"";
                 Decoder.StartInfo.CreateNoWindow = true;
                 Decoder.Start();

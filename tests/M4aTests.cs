@@ -1,0 +1,77 @@
+using System;
+using System.IO;
+using System.Runtime.CompilerServices;
+using Xunit;
+
+namespace aPlayer2.Tests
+{
+    public class M4aTests
+    {
+        /// <summary>
+        /// Runs the body on the UI thread from another folder than the program's, as the README's
+        /// start command does, with the program's Temp (where it decodes to and cleans up) in a
+        /// folder of the test's own; Temp is left set, so later tests' cleanups stay there too.
+        /// </summary>
+        private static void Run(string Name, Action<string> Body)
+        {
+            Ui.Run(() =>
+            {
+                string Temp = Media.Folder("temp-" + Name);
+                string Folder = Environment.CurrentDirectory;
+                Environment.SetEnvironmentVariable("Temp", Temp);
+                Environment.CurrentDirectory = Ui.Home;
+                try { Body(Temp); }
+                finally { Environment.CurrentDirectory = Folder; }
+            });
+        }
+
+        /// <summary>A copy of tests/data/short.m4a: 3 s of AAC tagged M4a Artist, Album, Title.</summary>
+        private static string M4a(string Name, [CallerFilePath] string Source = null)
+        {
+            string Copy = Path.Combine(Media.Folder("m4a"), Name);
+            File.Copy(Path.Combine(Path.GetDirectoryName(Source), "data", "short.m4a"), Copy, true);
+            return Copy;
+        }
+
+        private static void Add(string Path)
+        {
+            App.Call(App.Main, "FilesBrowser_AddTrack", Path);
+        }
+
+        [Fact]
+        public void AnM4aBetweenTwoWavsIsDecodedAheadAndPlaysInTurnWithItsTitleAndLength()
+        {
+            Run("ahead", Temp =>
+            {
+                App.Fresh();
+                Add(Media.Wav(Media.Folder("m4a"), "one.wav", 2, "A", "B", "One"));
+                Add(M4a("ahead.m4a"));
+                Add(Media.Wav(Media.Folder("m4a"), "three.wav", 1, "A", "B", "Three"));
+
+                App.Call("PlayTrack", App.Playlist.Items[0]);
+                Ui.WaitFor(() => File.Exists(Path.Combine(Temp, "ahead.m4a-aPlayerOut.wav")));
+                Assert.Equal(0, App.Playlist.CurrentTrack.Index);
+
+                Ui.WaitFor(() => App.Status.Contains("Playing: M4a Artist × M4a Album × M4a Title × "));
+                Assert.InRange(frmMain.CurrentTrackLength, 2900, 3300);
+                Ui.WaitFor(() => App.Status.Contains("Three"));
+            });
+        }
+
+        [Fact]
+        public void AnM4aPlayedFirstIsDecodedThenAndOnlyTheLastDecodeIsKept()
+        {
+            Run("first", Temp =>
+            {
+                string Earlier = Path.Combine(Temp, "earlier.m4a-aPlayerOut.wav");
+                File.WriteAllText(Earlier, "");
+                App.Fresh();
+                Add(M4a("first.m4a"));
+
+                App.Call("PlayTrack", App.Playlist.Items[0]);
+                Ui.WaitFor(() => App.Status.Contains("M4a Title") && !File.Exists(Earlier));
+                Assert.True(File.Exists(Path.Combine(Temp, "first.m4a-aPlayerOut.wav")));
+            });
+        }
+    }
+}
