@@ -24,7 +24,7 @@ namespace aPlayer2.Tests
             Directory.CreateDirectory(Home);
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Home, "config"));
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Home, "data"));
-            Environment.SetEnvironmentVariable("Temp", Path.GetTempPath().TrimEnd('/'));
+            Environment.SetEnvironmentVariable("Temp", Directory.CreateDirectory(Path.Combine(Home, "temp")).FullName);
 
             Thread UiThread = new Thread(() =>
             {
