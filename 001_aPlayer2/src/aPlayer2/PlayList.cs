@@ -246,6 +246,9 @@ namespace aPlayer2
 			if (UseGroups) {
 				Item.Group = TrackGroup.Invoke(Info[2]);
 			}
+			if (this.Shuffle) {
+				ShufflePlaylist();
+			}
 		}
 		
 		protected ListViewGroup AlbumTrackGroup(string Album)
@@ -310,10 +313,10 @@ namespace aPlayer2
 		
 		public void CropSelected()
 		{
-			// Removing items while going through Items changes the collection during enumeration.
-			foreach (PlayListItem Item in Items) {
-				if (!Item.Selected) {
-					Item.Remove();
+			// Items are gone through from the end, so a removal does not shift the ones still ahead.
+			for (int i = Items.Count - 1; i >= 0; i--) {
+				if (!Items[i].Selected) {
+					Items[i].Remove();
 				}
 			}
 		}
@@ -446,14 +449,16 @@ namespace aPlayer2
 			return null;
 		}
 		
-		private PlayListItem GetItemByShuffleIndex(int Index)
+		private List<PlayListItem> GetShuffleOrder()
 		{
+			// The tracks now in the list sorted by ShuffleIndex, so the slots of removed or
+			// filtered-out tracks are closed up.
+			List<PlayListItem> Order = new List<PlayListItem>(Items.Count);
 			foreach (PlayListItem Item in Items) {
-				if (Item.ShuffleIndex == Index) {
-					return Item;
-				}
+				Order.Add(Item);
 			}
-			return null;
+			Order.Sort((a, b) => a.ShuffleIndex - b.ShuffleIndex);
+			return Order;
 		}
 		
 		protected bool ListItemMatches(PlayListItem Item)
@@ -698,15 +703,16 @@ namespace aPlayer2
 		private PlayListItem LastRandom()
 		{
 			if (Items.Count > 0) {
+				List<PlayListItem> Order = GetShuffleOrder();
 				int i;
 				if (CurrentTrack == null) {
 					i = Items.Count - 1;
-				} else if (CurrentTrack.ShuffleIndex > 0) {
-					i = CurrentTrack.ShuffleIndex - 1;
+				} else if (Order.IndexOf(CurrentTrack) > 0) {
+					i = Order.IndexOf(CurrentTrack) - 1;
 				} else {
 					i = Items.Count - 1;
 				}
-				return GetItemByShuffleIndex(i);
+				return Order[i];
 			}
 			return null;
 		}
@@ -738,15 +744,16 @@ namespace aPlayer2
 		private PlayListItem NextRandom()
 		{
 			if (Items.Count > 0) {
+				List<PlayListItem> Order = GetShuffleOrder();
 				int i;
 				if (CurrentTrack == null) {
 					i = 0;
-				} else if (CurrentTrack.ShuffleIndex < Items.Count - 1) {
-					i = CurrentTrack.ShuffleIndex + 1;
+				} else if (Order.IndexOf(CurrentTrack) < Items.Count - 1) {
+					i = Order.IndexOf(CurrentTrack) + 1;
 				} else {
 					i = 0;
 				}
-				return GetItemByShuffleIndex(i);
+				return Order[i];
 			}
 			return null;
 		}
@@ -883,9 +890,9 @@ namespace aPlayer2
 					_CurrentTrack.ImageIndex = -1;
 				}
 				if (FollowCursor) {
-					if (_CurrentTrack != null) {
-						_CurrentTrack.Selected = false;
-					}
+					// The whole selection moves to the new track: a row the user clicked would
+					// otherwise stay first in the selection that Next and Previous start from.
+					SelectedItems.Clear();
 					_CurrentTrack = value;
 					if (_CurrentTrack != null) {
 						_CurrentTrack.Selected = true;
@@ -906,15 +913,17 @@ namespace aPlayer2
 		
 		public virtual string Filter {
 			set {
-				// Filtering an empty list does nothing, including clearing a filter.
-				if (Items.Count == 0) {
+				// Filtering an empty list does nothing; a list emptied by a filter still takes a new
+				// filter or its clearing.
+				if (Items.Count == 0 && SearchCache == null) {
 					return;
 				}
 				
 				if (value != _Filter) {
 					BeginUpdate();
+					_Filter = value;
 					// Clearing the filter puts back the full list that was saved when filtering
-					// began. _Filter keeps its old value.
+					// began.
 					if (value == string.Empty) {
 						if (SearchCache != null) {
 							Items.Clear();
@@ -925,7 +934,6 @@ namespace aPlayer2
 							SearchCache = null;
 						}
 					} else {
-						_Filter = value;
 						if (SearchCache == null) {
 							// Backup items
 							SearchCache = new List<PlayListItem>(Items.Count);
@@ -958,9 +966,11 @@ namespace aPlayer2
 				_FollowCursor = value;
 				if (_FollowCursor) {
 					SelectedItems.Clear();
-					// CurrentTrack falls back to the selection or the first item. With an empty
-					// list this is null and throws.
-					CurrentTrack.Selected = true;						   
+					// CurrentTrack falls back to the selection or the first item; an empty list has
+					// none.
+					if (CurrentTrack != null) {
+						CurrentTrack.Selected = true;
+					}
 				}
 			}
 		}
