@@ -19,5 +19,44 @@ namespace aPlayer2.Tests
                 Assert.False(App.Get<SplitContainer>("splitContainerMain").IsSplitterFixed);
             });
         }
+
+        [Fact]
+        public void ClosingAndStartingAgainBringsBackPlaylistsWindowPanelsAndSplitter()
+        {
+            Ui.Run(() =>
+            {
+                App.Fresh();
+                // No settings file yet, as at a first start: what is saved then must read back.
+                foreach (string File in System.IO.Directory.GetFiles(Ui.Home, "user.config", System.IO.SearchOption.AllDirectories))
+                {
+                    System.IO.File.Delete(File);
+                }
+                Properties.Settings.Default.Reload();
+                string Folder = Media.Folder("Restart");
+                string[] Files = { Media.Wav(Folder, "a.wav", 2), Media.Wav(Folder, "b.wav", 2), Media.Wav(Folder, "c.wav", 2) };
+                App.Playlist.AddFromPath(Files[0]);
+                App.Playlist.AddFromPath(Files[1]);
+                App.Click("newToolStripMenuItem");
+                App.Playlist.AddFromPath(Files[2]);
+                App.Click("showPanelToolStripMenuItem");
+                App.Click("fileBrowserToolStripMenuItem");
+                App.Main.SetBounds(150, 70, 700, 520);
+                Ui.Pump(100);
+                App.Get<SplitContainer>("splitContainerMain").SplitterDistance = 180;
+
+                App.Restart();
+
+                TabControl Tabs = App.Get<TabControl>("tabPlaylists");
+                Assert.Equal(new[] { "Default", "Playlist 1" }, Tabs.TabPages.Cast<TabPage>().Select(Page => Page.Text));
+                Assert.Equal(new[] { Files[0], Files[1] }, frmMain.Playlists[Tabs.TabPages[0]].Items.Cast<PlayList.PlayListItem>().Select(Item => Item.FileName));
+                Assert.Equal(new[] { Files[2] }, frmMain.Playlists[Tabs.TabPages[1]].Items.Cast<PlayList.PlayListItem>().Select(Item => Item.FileName));
+                Assert.Equal(new System.Drawing.Rectangle(150, 70, 700, 520), App.Main.Bounds);
+                Assert.True(App.Get<SplitContainer>("splitContainerPlaylist").Panel2Collapsed);
+                Assert.False(App.Get<ToolStripMenuItem>("showPanelToolStripMenuItem").Checked);
+                Assert.Equal(180, App.Get<SplitContainer>("splitContainerMain").SplitterDistance);
+                Assert.NotNull(frmMain.FilesBrowser);
+                Assert.Equal(System.Drawing.Color.FromKnownColor(System.Drawing.KnownColor.ControlDark), App.Get<Control>("fmodVisualization").ForeColor);
+            });
+        }
     }
 }

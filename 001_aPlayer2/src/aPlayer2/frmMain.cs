@@ -299,7 +299,7 @@ namespace aPlayer2
 
             // NextTrack is read here only to find the upcoming file name. Whether it also moves
             // the playlist cursor depends on PlayList.
-            string NextPath = CurrentPlaylist.NextTrack().FileName;
+            string NextPath = ActivePlaylist.NextTrack().FileName;
 
             // LastDecode holds the last file sent to DecodeTrack, which keeps the same file from
             // being decoded twice.
@@ -1585,7 +1585,6 @@ namespace aPlayer2
             this.splitContainerMain.Panel2.DragDrop += new System.Windows.Forms.DragEventHandler(this.splitContainerMain_Panel2_DragDrop);
             this.splitContainerMain.Panel2.DragEnter += new System.Windows.Forms.DragEventHandler(this.splitContainerMain_Panel2_DragEnter);
             this.splitContainerMain.Size = new System.Drawing.Size(739, 408);
-            this.splitContainerMain.SplitterDistance = global::aPlayer2.Properties.Settings.Default.SplitterWidth;
             this.splitContainerMain.TabIndex = 2;
             // 
             // collapsableTabMain
@@ -1771,6 +1770,8 @@ namespace aPlayer2
             this.splitContainerPlaylist.ResumeLayout(false);
             this.ResumeLayout(false);
             this.PerformLayout();
+            // Set once the window has its saved size: the splitter keeps its proportion when resized.
+            this.splitContainerMain.SplitterDistance = global::aPlayer2.Properties.Settings.Default.SplitterWidth;
 
         }
 
