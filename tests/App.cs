@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 
@@ -78,7 +79,24 @@ namespace aPlayer2.Tests
 
         public static T Get<T>(string Name)
         {
-            return (T)typeof(frmMain).GetField(Name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Main);
+            return Field<T>(Main, Name);
+        }
+
+        /// <summary>
+        /// A field of an object, or a static field when Target is a type.
+        /// </summary>
+        public static T Field<T>(object Target, string Name)
+        {
+            Type Owner = Target as Type ?? Target.GetType();
+            return (T)Owner.GetField(Name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Target is Type ? null : Target);
+        }
+
+        /// <summary>
+        /// The titles of a playlist's tracks, as its Title column shows them.
+        /// </summary>
+        public static string[] Titles(PlayList List)
+        {
+            return List.Items.Cast<PlayList.PlayListItem>().Select(Item => Item.Details[3]).ToArray();
         }
 
         /// <summary>

@@ -35,16 +35,6 @@ namespace aPlayer2.Tests
             return Tree.Nodes[0].Nodes.Cast<TreeNode>().Single(Node => Node.Text == Text);
         }
 
-        private static string[] Titles(PlayList List)
-        {
-            return List.Items.Cast<ListViewItem>().Select(Item => Item.SubItems[3].Text).ToArray();
-        }
-
-        private static T Field<T>(object Owner, string Name)
-        {
-            return (T)Owner.GetType().GetField(Name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(Owner);
-        }
-
         private static void Press(Control Parent, string Button)
         {
             ((Button)Parent.Controls[Button]).PerformClick();
@@ -150,7 +140,7 @@ namespace aPlayer2.Tests
                 Ui.WaitFor(() => TopNodes().Length == 5);
                 Assert.True(Tree.Visible);
 
-                ComboBox GroupBy = Field<ComboBox>(frmMain.FilesCollection, "comboGroupBy");
+                ComboBox GroupBy = App.Field<ComboBox>(frmMain.FilesCollection, "comboGroupBy");
                 GroupBy.SelectedItem = "Artist";
                 Ui.WaitFor(() => TopNodes().SequenceEqual(new[] { "Alpha Band", "O'Brien" }));
                 // Children are loaded when a node first expands: artist, then album, then tracks.
@@ -171,7 +161,7 @@ namespace aPlayer2.Tests
 
                 // Spaces in the filter match anything: "alpha sec" finds the folder Alpha Band/Second.
                 GroupBy.SelectedItem = "Artist/Album";
-                TextBox Filter = Field<TextBox>(frmMain.FilesCollection, "textFilter");
+                TextBox Filter = App.Field<TextBox>(frmMain.FilesCollection, "textFilter");
                 Filter.Text = "alpha sec";
                 Ui.WaitFor(() => TopNodes().SequenceEqual(new[] { "Alpha Band", "Second" }));
 
@@ -179,24 +169,24 @@ namespace aPlayer2.Tests
                 Filter.Text = "o'b";
                 Ui.WaitFor(() => TopNodes().SequenceEqual(new[] { "Irish Songs", "O'Brien" }));
                 App.Call(frmMain.FilesCollection, "textFilter_KeyPress", Filter, new KeyPressEventArgs('\r'));
-                Assert.Equal(new[] { "Rain", "Wind" }, Titles(App.Playlist));
+                Assert.Equal(new[] { "Rain", "Wind" }, App.Titles(App.Playlist));
 
                 // A double click adds the selected node's tracks; the context menu makes a playlist.
                 Filter.Text = string.Empty;
                 Ui.WaitFor(() => TopNodes().Length == 5);
                 Tree.SelectedNode = Top("Second");
                 App.Call(frmMain.FilesCollection, "treeCollection_DoubleClick", Tree, EventArgs.Empty);
-                Assert.Equal(new[] { "Rain", "Wind", "Three" }, Titles(App.Playlist));
+                Assert.Equal(new[] { "Rain", "Wind", "Three" }, App.Titles(App.Playlist));
                 Tree.SelectedNode = Top("First");
                 App.Click("CollectionCreatePlaylisttoolStripMenuItem");
                 Assert.Equal("First", App.Get<TabControl>("tabPlaylists").SelectedTab.Text);
-                Assert.Equal(new[] { "Two", "Ten" }, Titles(App.Playlist));
+                Assert.Equal(new[] { "Two", "Ten" }, App.Titles(App.Playlist));
 
                 App.Restart();
                 TabControl Tabs = App.Get<TabControl>("tabPlaylists");
                 Assert.Equal(new[] { "Default", "First" }, Tabs.TabPages.Cast<TabPage>().Select(Page => Page.Text));
                 Tabs.SelectedIndex = 1;
-                Assert.Equal(new[] { "Two", "Ten" }, Titles(App.Playlist));
+                Assert.Equal(new[] { "Two", "Ten" }, App.Titles(App.Playlist));
                 // The tree filled at start belongs to the UI thread, which paints it.
                 Ui.WaitFor(() => TopNodes().Length == 5);
                 Assert.False(Tree.InvokeRequired);
@@ -253,7 +243,7 @@ namespace aPlayer2.Tests
 
                 App.Click("createPlaylistFromAllToolStripMenuItem");
                 Assert.Equal("Alpha Band", Tabs.SelectedTab.Text);
-                Assert.Equal(new[] { "Three" }, Titles(App.Playlist));
+                Assert.Equal(new[] { "Three" }, App.Titles(App.Playlist));
             });
         }
 
@@ -281,7 +271,7 @@ namespace aPlayer2.Tests
                 }
                 Assert.Equal(new[] { "..", "01 Rain.mp3", "02 Wind.mp3" }, Browser.Items.Cast<ListViewItem>().Select(Item => Item.Text).OrderBy(Text => Text));
                 DoubleClick("02 Wind.mp3");
-                Assert.Equal(new[] { "Wind" }, Titles(App.Playlist));
+                Assert.Equal(new[] { "Wind" }, App.Titles(App.Playlist));
             });
         }
 
@@ -300,7 +290,7 @@ namespace aPlayer2.Tests
                 Artists.Items[1].Selected = true;
                 App.Call(Artists, "OnDoubleClick", EventArgs.Empty);
                 Ui.WaitFor(() => TopNodes().SequenceEqual(new[] { "Irish Songs", "O'Brien" }));
-                Assert.Equal("O'Brien", Field<TextBox>(frmMain.FilesCollection, "textFilter").Text);
+                Assert.Equal("O'Brien", App.Field<TextBox>(frmMain.FilesCollection, "textFilter").Text);
             });
         }
 
@@ -320,7 +310,7 @@ namespace aPlayer2.Tests
                 Search.Controls["textArtist"].Text = "o'b";
                 Search.Controls["textTitle"].Text = "wind";
                 Press(Search, "buttonAdd");
-                Assert.Equal(new[] { "Wind" }, Titles(App.Playlist));
+                Assert.Equal(new[] { "Wind" }, App.Titles(App.Playlist));
             });
         }
 

@@ -24,13 +24,13 @@ namespace aPlayer2.Tests
         /// </summary>
         private static void ClickEnabled(Form Window)
         {
-            App.Call(PlaybackTests.Field<CheckBox>(Window, "checkEnabled"), "OnClick", EventArgs.Empty);
+            App.Call(App.Field<CheckBox>(Window, "checkEnabled"), "OnClick", EventArgs.Empty);
         }
 
         private static float Parameter(string Dsp, int Index)
         {
             float Value = -1;
-            PlaybackTests.Field<DSP>(typeof(FmodSystem), Dsp).getParameter(Index, ref Value, new StringBuilder(), 0);
+            App.Field<DSP>(typeof(FmodSystem), Dsp).getParameter(Index, ref Value, new StringBuilder(), 0);
             return Value;
         }
 
@@ -41,7 +41,7 @@ namespace aPlayer2.Tests
             {
                 PlaybackTests.Tracks(2);
                 frmEqualizer Window = Open<frmEqualizer>("equalizerToolStripMenuItem");
-                System.Windows.Forms.TrackBar Band1 = PlaybackTests.Field<System.Windows.Forms.TrackBar>(Window, "trackBar1");
+                System.Windows.Forms.TrackBar Band1 = App.Field<System.Windows.Forms.TrackBar>(Window, "trackBar1");
                 Assert.False(Band1.Enabled);
 
                 ClickEnabled(Window);
@@ -61,12 +61,12 @@ namespace aPlayer2.Tests
                 // Saved while disabled, the gains show at the next start and apply once enabled.
                 App.Restart();
                 Window = Open<frmEqualizer>("equalizerToolStripMenuItem");
-                Assert.Equal(80, PlaybackTests.Field<System.Windows.Forms.TrackBar>(Window, "trackBar1").Value);
-                Assert.Equal("80", PlaybackTests.Field<Label>(Window, "label6").Text);
+                Assert.Equal(80, App.Field<System.Windows.Forms.TrackBar>(Window, "trackBar1").Value);
+                Assert.Equal("80", App.Field<Label>(Window, "label6").Text);
                 ClickEnabled(Window);
                 Assert.Equal(1.6f, FmodSystem.GetEqualizerBand(1));
 
-                PlaybackTests.Field<Button>(Window, "buttonZero").PerformClick();
+                App.Field<Button>(Window, "buttonZero").PerformClick();
                 Assert.Equal(new[] { 1f, 1f, 1f, 1f, 1f }, FmodSystem.GetEqualizerBands());
                 Assert.Equal(1f, Properties.Settings.Default.EqualizerBand1);
                 Window.Close();
@@ -80,7 +80,7 @@ namespace aPlayer2.Tests
             {
                 App.Fresh();
                 frmReverb Window = Open<frmReverb>("reverbToolStripMenuItem");
-                ListBox Presets = PlaybackTests.Field<ListBox>(Window, "listPresets");
+                ListBox Presets = App.Field<ListBox>(Window, "listPresets");
                 Assert.Equal(25, Presets.Items.Count);
                 Assert.False(Presets.Enabled);
 
@@ -93,8 +93,8 @@ namespace aPlayer2.Tests
                 App.Restart();
                 Assert.Equal(2.91f, Parameter("Reverb", (int)FMOD_DSP_SFXREVERB.DECAYTIME));
                 Window = Open<frmReverb>("reverbToolStripMenuItem");
-                Assert.Equal("Cave", PlaybackTests.Field<ListBox>(Window, "listPresets").SelectedItem);
-                Assert.True(PlaybackTests.Field<CheckBox>(Window, "checkEnabled").Checked);
+                Assert.Equal("Cave", App.Field<ListBox>(Window, "listPresets").SelectedItem);
+                Assert.True(App.Field<CheckBox>(Window, "checkEnabled").Checked);
                 Window.Close();
             });
         }
@@ -106,12 +106,12 @@ namespace aPlayer2.Tests
             {
                 App.Fresh();
                 frmFilters Window = Open<frmFilters>("highLowPassToolStripMenuItem");
-                NumericUpDown HighPassCut = PlaybackTests.Field<NumericUpDown>(Window, "numericHighPassCut");
+                NumericUpDown HighPassCut = App.Field<NumericUpDown>(Window, "numericHighPassCut");
                 Assert.False(HighPassCut.Enabled);
 
                 ClickEnabled(Window);
                 HighPassCut.Value = 500;
-                PlaybackTests.Field<NumericUpDown>(Window, "numericLowPassRes").Value = 2.5m;
+                App.Field<NumericUpDown>(Window, "numericLowPassRes").Value = 2.5m;
                 Assert.Equal(500f, Parameter("HighPass", (int)FMOD_DSP_HIGHPASS.CUTOFF));
                 Assert.Equal(2.5f, Parameter("LowPass", (int)FMOD_DSP_LOWPASS.RESONANCE));
                 Assert.True(App.Get<ToolStripMenuItem>("highLowPassToolStripMenuItem").Checked);
@@ -121,7 +121,7 @@ namespace aPlayer2.Tests
                 Assert.True(FmodSystem.FiltersEnabled);
                 Assert.Equal(500f, Parameter("HighPass", (int)FMOD_DSP_HIGHPASS.CUTOFF));
                 Window = Open<frmFilters>("highLowPassToolStripMenuItem");
-                Assert.Equal(500m, PlaybackTests.Field<NumericUpDown>(Window, "numericHighPassCut").Value);
+                Assert.Equal(500m, App.Field<NumericUpDown>(Window, "numericHighPassCut").Value);
                 Window.Close();
             });
         }

@@ -41,12 +41,6 @@ namespace aPlayer2.Tests
             App.Get<CommandButton>(Button).PerformClick();
         }
 
-        internal static T Field<T>(object Target, string Name)
-        {
-            Type Owner = Target as Type ?? Target.GetType();
-            return (T)Owner.GetField(Name, BindingFlags.Instance | BindingFlags.Static | BindingFlags.NonPublic | BindingFlags.Public).GetValue(Target is Type ? null : Target);
-        }
-
         /// <summary>
         /// A drag on a control: the button goes down near its left end, the pointer moves to a
         /// fraction of its width while the program follows it, and the button comes up.
@@ -173,7 +167,7 @@ namespace aPlayer2.Tests
         {
             FMOD.Channel Playing = new FMOD.Channel();
             float Volume = -1;
-            FmodSystem.Fmod.getChannel(Field<int>(typeof(FmodSystem), "ChannelPlaying"), ref Playing);
+            FmodSystem.Fmod.getChannel(App.Field<int>(typeof(FmodSystem), "ChannelPlaying"), ref Playing);
             Playing.getVolume(ref Volume);
             return Volume;
         }
@@ -279,9 +273,9 @@ namespace aPlayer2.Tests
             Tracks(2);
             App.Click("lastFMToolStripMenuItem");
             Form Window = Application.OpenForms.OfType<frmLastfm>().Single();
-            Field<CheckBox>(Window, "checkEnabled").Checked = true;
-            Field<TextBox>(Window, "textUser").Text = "user";
-            Field<TextBox>(Window, "textPassword").Text = "secret";
+            App.Field<CheckBox>(Window, "checkEnabled").Checked = true;
+            App.Field<TextBox>(Window, "textUser").Text = "user";
+            App.Field<TextBox>(Window, "textPassword").Text = "secret";
             Window.Close();
         }
 

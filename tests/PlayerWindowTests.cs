@@ -17,7 +17,7 @@ namespace aPlayer2.Tests
 
         private static void Press(string Button)
         {
-            PlaybackTests.Field<Button>(frmMain.PlayerWindow, Button).PerformClick();
+            App.Field<Button>(frmMain.PlayerWindow, Button).PerformClick();
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace aPlayer2.Tests
             {
                 App.Call("TrackTimer_Tick", App.Main, EventArgs.Empty);
                 App.Call(frmMain.PlayerWindow, "timerUpdate_Tick", App.Main, EventArgs.Empty);
-                return PlaybackTests.Field<Label>(frmMain.PlayerWindow, "labelTime").Text;
+                return App.Field<Label>(frmMain.PlayerWindow, "labelTime").Text;
             }
         }
 
@@ -47,10 +47,10 @@ namespace aPlayer2.Tests
                 App.Get<CommandButton>("buttonPlay").PerformClick();
                 Assert.True(FmodSystem.Pause);
                 Assert.Equal("00:01", Time);
-                Assert.Equal("Artist × Album 0 × Title 0", PlaybackTests.Field<Label>(frmMain.PlayerWindow, "labelTrack").Text);
+                Assert.Equal("Artist × Album 0 × Title 0", App.Field<Label>(frmMain.PlayerWindow, "labelTrack").Text);
 
                 // A click on the time shows the time remaining, another the time elapsed.
-                Label TimeLabel = PlaybackTests.Field<Label>(frmMain.PlayerWindow, "labelTime");
+                Label TimeLabel = App.Field<Label>(frmMain.PlayerWindow, "labelTime");
                 App.Call(TimeLabel, "OnClick", EventArgs.Empty);
                 Assert.Equal("00:02", Time);
                 App.Call(TimeLabel, "OnClick", EventArgs.Empty);

@@ -33,11 +33,6 @@ namespace aPlayer2.Tests
             return List.Items.Cast<PlayList.PlayListItem>().ToArray();
         }
 
-        private static string[] Titles(PlayList List)
-        {
-            return Items(List).Select(Item => Item.Details[3]).ToArray();
-        }
-
         private static string[] Tabs()
         {
             return App.Get<TabControl>("tabPlaylists").TabPages.Cast<TabPage>().Select(Page => Page.Text).ToArray();
@@ -53,7 +48,7 @@ namespace aPlayer2.Tests
 
                 App.Main.OpenFiles(Files.Take(2).ToArray());
 
-                Assert.Equal(new[] { "Sunrise", "Noon" }, Titles(App.Playlist));
+                Assert.Equal(new[] { "Sunrise", "Noon" }, App.Titles(App.Playlist));
                 Ui.WaitFor(() => App.Status.Contains("Playing: Alpha × First × Sunrise"));
                 Assert.Same(App.Playlist.Items[0], App.Playlist.CurrentTrack);
             });
@@ -77,7 +72,7 @@ namespace aPlayer2.Tests
                 PlayList List = Filled(Album("Alpha").Concat(Album("Beta", "Beta", "Second")).ToArray());
                 List.Items[1].Selected = true;
                 App.Click("toolStripMenuItemCrop");
-                Assert.Equal(new[] { "Noon" }, Titles(List));
+                Assert.Equal(new[] { "Noon" }, App.Titles(List));
 
                 Filled(Album("Alpha"));
                 foreach (int i in new[] { 0, 1, 2 })
@@ -85,7 +80,7 @@ namespace aPlayer2.Tests
                     List.Items[i].Selected = true;
                 }
                 App.Click("toolStripMenuItemRemove");
-                Assert.Equal(new[] { "Dusk" }, Titles(List));
+                Assert.Equal(new[] { "Dusk" }, App.Titles(List));
 
                 App.Click("clearToolStripMenuItem1");
                 Assert.Empty(List.Items);
@@ -110,14 +105,14 @@ namespace aPlayer2.Tests
                 Assert.Equal(new[] { "Default", "Mix" }, PlaylistTests.Tabs());
                 Assert.Equal("Mix", Tabs.SelectedTab.Text);
                 Ui.WaitFor(() => App.Playlist.Items.Count == 3);
-                Assert.Equal(new[] { "Sunrise", "Noon", "Dusk" }, Titles(App.Playlist));
+                Assert.Equal(new[] { "Sunrise", "Noon", "Dusk" }, App.Titles(App.Playlist));
 
                 Rectangle Header = Tabs.GetTabRect(0);
                 Point Center = new Point(Header.X + Header.Width / 2, Header.Y + Header.Height / 2);
                 App.Call("tabPlaylists_DragOver", Tabs, Drop(Files[1], Center));
                 App.Call("tabPlaylists_DragDrop", Tabs, Drop(Files[1], Center));
                 Assert.Equal("Default", Tabs.SelectedTab.Text);
-                Assert.Equal(new[] { "Noon" }, Titles(App.Playlist));
+                Assert.Equal(new[] { "Noon" }, App.Titles(App.Playlist));
             });
         }
 
@@ -132,14 +127,14 @@ namespace aPlayer2.Tests
                 App.Call("textSearch_Enter", Box, EventArgs.Empty);
 
                 Box.Text = "noo";
-                Ui.WaitFor(() => Titles(List).SequenceEqual(new[] { "Noon" }));
+                Ui.WaitFor(() => App.Titles(List).SequenceEqual(new[] { "Noon" }));
                 Box.Text = "xyz";
                 Ui.WaitFor(() => List.Items.Count == 0);
                 Box.Text = "dusk";
-                Ui.WaitFor(() => Titles(List).SequenceEqual(new[] { "Dusk" }));
+                Ui.WaitFor(() => App.Titles(List).SequenceEqual(new[] { "Dusk" }));
                 Box.Text = string.Empty;
                 Ui.WaitFor(() => List.Items.Count == 3);
-                Assert.Equal(new[] { "Sunrise", "Noon", "Dusk" }, Titles(List));
+                Assert.Equal(new[] { "Sunrise", "Noon", "Dusk" }, App.Titles(List));
             });
         }
 
@@ -281,7 +276,7 @@ namespace aPlayer2.Tests
                 Func<string, string[]> Filter = Text =>
                 {
                     List.Filter = Text;
-                    return Titles(List);
+                    return App.Titles(List);
                 };
 
                 Assert.Equal(new[] { "Noon" }, Filter("noon"));
