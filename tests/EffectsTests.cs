@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Text;
@@ -99,12 +100,25 @@ namespace aPlayer2.Tests
             });
         }
 
+        /// <summary>
+        /// Whether both filters are on the playing channel.
+        /// </summary>
+        private static bool Filtered()
+        {
+            Channel Playing = null;
+            FmodSystem.Fmod.getChannel(App.Field<int>(typeof(FmodSystem), "ChannelPlaying"), ref Playing);
+            List<DSP> Dsps = App.Field<List<DSP>>(Playing, "Dsps");
+            return Dsps.Contains(App.Field<DSP>(typeof(FmodSystem), "HighPass")) && Dsps.Contains(App.Field<DSP>(typeof(FmodSystem), "LowPass"));
+        }
+
         [Fact]
-        public void FiltersAreEnabledAndSetAndComeBackAtTheNextStart()
+        public void FiltersAreEnabledAndSetReachTheNextTrackAndComeBackAtTheNextStart()
         {
             Ui.Run(() =>
             {
-                App.Fresh();
+                PlaybackTests.Tracks(3, 3);
+                PlaybackTests.Press("buttonPlay");
+                PlaybackTests.WaitPlaying(0);
                 frmFilters Window = Open<frmFilters>("highLowPassToolStripMenuItem");
                 NumericUpDown HighPassCut = App.Field<NumericUpDown>(Window, "numericHighPassCut");
                 Assert.False(HighPassCut.Enabled);
@@ -115,6 +129,10 @@ namespace aPlayer2.Tests
                 Assert.Equal(500f, Parameter("HighPass", (int)FMOD_DSP_HIGHPASS.CUTOFF));
                 Assert.Equal(2.5f, Parameter("LowPass", (int)FMOD_DSP_LOWPASS.RESONANCE));
                 Assert.True(App.Get<ToolStripMenuItem>("highLowPassToolStripMenuItem").Checked);
+                Assert.True(Filtered());
+                PlaybackTests.Press("buttonNext");
+                PlaybackTests.WaitPlaying(1);
+                Assert.True(Filtered());
                 Window.Close();
 
                 App.Restart();
@@ -123,6 +141,9 @@ namespace aPlayer2.Tests
                 Window = Open<frmFilters>("highLowPassToolStripMenuItem");
                 Assert.Equal(500m, App.Field<NumericUpDown>(Window, "numericHighPassCut").Value);
                 Window.Close();
+                App.Call("PlayTrack", App.Playlist.Items[0]);
+                PlaybackTests.WaitPlaying(0);
+                Assert.True(Filtered());
             });
         }
 

@@ -862,6 +862,11 @@ namespace aPlayer2
                 ToPlay.addDSP(EqualizerBand_4, ref Connection);
                 ToPlay.addDSP(EqualizerBand_5, ref Connection);
             }
+            if (FiltersEnabled)
+            {
+                ToPlay.addDSP(HighPass, ref Connection);
+                ToPlay.addDSP(LowPass, ref Connection);
+            }
             if (NormalizeEnabled) { ToPlay.addDSP(Normalize, ref Connection); }
             if (ReverbEnabled) { ToPlay.addDSP(Reverb, ref Connection); }
 
