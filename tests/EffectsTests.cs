@@ -166,7 +166,7 @@ namespace aPlayer2.Tests
         }
 
         [Fact]
-        public void TheVisualizationDrawsAPlayingWavCyclesOnClickAndOffersBandCounts()
+        public void TheVisualizationDrawsAPlayingWavCyclesOnClickAndKeepsItsModeAndBandCount()
         {
             Ui.Run(() =>
             {
@@ -194,6 +194,13 @@ namespace aPlayer2.Tests
                 Assert.Equal("64 bands", Counts.Cast<MenuItem>().Single(Item => Item.Checked).Text);
                 Counts.Cast<MenuItem>().Single(Item => Item.Text == "16 bands").PerformClick();
                 Assert.Equal("16 bands", Counts.Cast<MenuItem>().Single(Item => Item.Checked).Text);
+
+                // Both come back at the next start.
+                Click();
+                App.Restart();
+                Visualization = App.Get<FmodVisualization>("fmodVisualization");
+                Assert.Equal(FmodVisualization.VisualizationTypes.SCOPE, Visualization.VisualizationType);
+                Assert.Equal("16 bands", Visualization.ContextMenu.MenuItems.Cast<MenuItem>().Single(Item => Item.Checked).Text);
             });
         }
 

@@ -93,9 +93,7 @@ namespace aPlayer2
 
         void Item_Click(object sender, EventArgs e)
         {
-            // Writes the field, not SpectrumBands, so this path neither refreshes spectrum data
-            // nor changes Properties.Settings.
-            SPECTRUM_BANDS = (int)((MenuItem)sender).Tag;
+            SpectrumBands = (int)((MenuItem)sender).Tag;
             foreach (MenuItem mi in ContextMenu.MenuItems)
             {
                 mi.Checked = (int)mi.Tag == SPECTRUM_BANDS;
@@ -108,6 +106,7 @@ namespace aPlayer2
             set
             {
                 _VisualizationType = value;
+                Properties.Settings.Default.Visualization = (int)value;
                 LoadVisualization();
             }
         }
