@@ -1,7 +1,8 @@
 // Stand-in for the FMOD Ex audio engine and its C# wrapper (namespace FMOD), with no sound output:
 // only what FmodSystem and FmodVisualization call. Sounds are read from their files (length, and
-// PCM samples of WAV files for the spectrum and scope), channel positions run with a clock, update()
-// raises the channel callbacks, and DSPs only keep the values they are given.
+// PCM samples of WAV files for the spectrum and scope) as streams, which keep their file open from
+// createSound to release as the engine's do and read the samples through it; channel positions run
+// with a clock, update() raises the channel callbacks, and DSPs only keep the values they are given.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -61,8 +62,8 @@ namespace FMOD
         }
 
         /// <summary>
-        /// Opens the file and reads its length. A WAV whose header does not match the bytes on disk
-        /// yet (a decoder still writing it) gives ERR_FILE_BAD.
+        /// Opens the file, held open until release, and reads its length. A WAV whose header does
+        /// not match the bytes on disk yet (a decoder still writing it) gives ERR_FILE_BAD.
         /// </summary>
         public RESULT createSound(string Name, MODE Mode, ref Sound Sound)
         {
@@ -70,7 +71,12 @@ namespace FMOD
 
             Sound Opened = new Sound { Owner = this, FileName = Name };
             RESULT Result = Path.GetExtension(Name).ToLowerInvariant().StartsWith(".wav") ? Opened.ReadWaveHeader() : Opened.ReadTags();
-            if (Result == RESULT.OK) { Sound = Opened; }
+            if (Result == RESULT.OK)
+            {
+                // Not shared for delete, as on Windows, where the file of a stream can't be deleted.
+                Opened.Stream = new FileStream(Name, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                Sound = Opened;
+            }
             return Result;
         }
 
@@ -218,11 +224,8 @@ namespace FMOD
                     byte[] Buffer = new byte[Frames * Source.BlockAlign];
                     try
                     {
-                        using (FileStream Stream = new FileStream(Source.FileName, FileMode.Open, FileAccess.Read, FileShare.ReadWrite | FileShare.Delete))
-                        {
-                            Stream.Position = Source.DataOffset + Frame * Source.BlockAlign;
-                            Frames = Stream.Read(Buffer, 0, Buffer.Length) / Source.BlockAlign;
-                        }
+                        Source.Stream.Position = Source.DataOffset + Frame * Source.BlockAlign;
+                        Frames = Source.Stream.Read(Buffer, 0, Buffer.Length) / Source.BlockAlign;
                     }
                     catch (IOException) { continue; }
 
@@ -277,6 +280,7 @@ namespace FMOD
     {
         internal System Owner;
         internal string FileName;
+        internal FileStream Stream;
         internal long LengthMs;
         internal long RawBytes;
         internal long DataOffset;
@@ -372,7 +376,7 @@ namespace FMOD
             return RESULT.OK;
         }
 
-        /// <summary>Stops the channels playing this sound; later calls on it fail.</summary>
+        /// <summary>Stops the channels playing this sound and closes its file; later calls on it fail.</summary>
         public RESULT release()
         {
             lock (System.SyncRoot)
@@ -382,6 +386,7 @@ namespace FMOD
                 {
                     if (Slot.CurrentSound == this) { Slot.Stop(); }
                 }
+                Stream.Dispose();
                 Owner = null;
             }
             return RESULT.OK;

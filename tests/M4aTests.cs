@@ -73,5 +73,23 @@ namespace aPlayer2.Tests
                 Assert.True(File.Exists(Path.Combine(Temp, "first.m4a-aPlayerOut.wav")));
             });
         }
+
+        [Fact]
+        public void APlayingM4asSamplesStillReachTheVisualizationAfterTheNextIsDecoded()
+        {
+            Run("two", Temp =>
+            {
+                App.Fresh();
+                Add(M4a("one.m4a"));
+                Add(M4a("two.m4a"));
+
+                App.Call("PlayTrack", App.Playlist.Items[0]);
+                // The cleanup after the first's queueing finds the second's decode the newest.
+                Ui.WaitFor(() => App.Status.Contains("M4a Title") && File.Exists(Path.Combine(Temp, "two.m4a-aPlayerOut.wav")) && !File.Exists(Path.Combine(Temp, "one.m4a-aPlayerOut.wav")));
+                FmodVisualization Visualization = App.Get<FmodVisualization>("fmodVisualization");
+                App.Call(Visualization, "UpdateWaveData");
+                Assert.Contains(App.Field<float[][]>(Visualization, "wave_data")[0], Sample => Sample != 0);
+            });
+        }
     }
 }
