@@ -315,6 +315,26 @@ namespace aPlayer2.Tests
         }
 
         [Fact]
+        public void AnUntaggedTrackKeepsTheTreeInEveryGrouping()
+        {
+            Ui.Run(() =>
+            {
+                App.Fresh();
+                // A valid MP3 with no tag is stored with an empty artist, album and genre.
+                string Root = Library("untagged");
+                byte[] Frame = new byte[417];
+                Frame[0] = 0xFF; Frame[1] = 0xFB; Frame[2] = 0x90;
+                File.WriteAllBytes(Path.Combine(Root, "untagged.mp3"), Enumerable.Repeat(Frame, 40).SelectMany(Bytes => Bytes).ToArray());
+                frmMain.FilesCollection.AddFromPath(Root);
+                Ui.WaitFor(() => Database.Files.Count == 6 && TopNodes().Length > 0);
+                Assert.Equal(new[] { "", "", "Alpha Band", "First", "Irish Songs", "O'Brien", "Second" }, TopNodes());
+                ComboBox GroupBy = App.Field<ComboBox>(frmMain.FilesCollection, "comboGroupBy");
+                GroupBy.SelectedItem = "Genre";
+                Ui.WaitFor(() => TopNodes().SequenceEqual(new[] { "", "Folk", "Rock" }));
+            });
+        }
+
+        [Fact]
         public void DatabaseQuotesAliasesTrackNumbersAndUnreadableFiles()
         {
             Ui.Run(() =>

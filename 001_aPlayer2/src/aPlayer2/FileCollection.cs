@@ -89,8 +89,8 @@ namespace aPlayer2
             {
                 CollectionNode Node = new CollectionNode("Folder", (int)Folders.FieldValue(0), (string)Folders.FieldValue(1));
                 // The empty child is a placeholder so the tree shows an expand arrow; ExpandNode
-                // treats an empty first child text as "not loaded yet" and replaces it with real
-                // children.
+                // treats a first child that is not a CollectionNode as "not loaded yet" and
+                // replaces it with real children.
                 Node.Nodes.Add(string.Empty);
                 NewNodes.Add(Node);
                 Folders.MoveNext();
@@ -507,9 +507,9 @@ namespace aPlayer2
 
         private void ExpandNode(CollectionNode Node)
         {
-            // A node whose first child already has text was expanded before, so its children are
-            // kept rather than queried again.
-            if (Node.Nodes[0].Text != string.Empty) return;
+            // A first child that is a CollectionNode, not the placeholder, means the node was
+            // expanded before (a real child's text may be empty), so its children are kept.
+            if (Node.Nodes[0] is CollectionNode) return;
 
             // The placeholder must be removed before real children are added, or an empty row
             // stays at the top of the list.
