@@ -335,6 +335,19 @@ namespace aPlayer2.Tests
         }
 
         [Fact]
+        public void DoubleClickOnAllMusicWithNoFilterAddsTheWholeCollection()
+        {
+            Ui.Run(() =>
+            {
+                App.Fresh();
+                Scanned("root");
+                Tree.SelectedNode = Tree.Nodes[0];
+                App.Call(frmMain.FilesCollection, "treeCollection_DoubleClick", Tree, EventArgs.Empty);
+                Assert.Equal(5, App.Playlist.Items.Count);
+            });
+        }
+
+        [Fact]
         public void DatabaseQuotesAliasesTrackNumbersAndUnreadableFiles()
         {
             Ui.Run(() =>

@@ -594,7 +594,10 @@ namespace aPlayer2
         {
             if(CurrentPlaylist != CollectionView)
             {
-                CurrentPlaylist.AddTracksFromList(FileCollection.GetTracksFromCriteria(FileCollection.GetCriteria()));
+                // "All Music" with no filter gives no criteria: it adds every file, as the tree's
+                // Add To Playlist does.
+                string Criteria = FileCollection.GetCriteria();
+                CurrentPlaylist.AddTracksFromList(Criteria == string.Empty ? Database.AllFiles() : FileCollection.GetTracksFromCriteria(Criteria));
             }
         }
 
