@@ -348,6 +348,42 @@ namespace aPlayer2.Tests
         }
 
         [Fact]
+        public void AddsWhileTheCollectionViewIsCurrentMakeAPlaylist()
+        {
+            Ui.Run(() =>
+            {
+                App.Fresh();
+                string Root = Scanned("viewadds");
+                App.Click("collectionViewToolStripMenuItem");
+                TabControl Tabs = App.Get<TabControl>("tabPlaylists");
+                Action ViewTab = () => Tabs.SelectedTab = Tabs.TabPages["tabCollectionView"];
+
+                ViewTab();
+                Tree.SelectedNode = Top("First");
+                App.Click("CollectionAddToPlaylistToolStripMenuItem");
+                Assert.Equal("First", Tabs.SelectedTab.Text);
+                Assert.Equal(new[] { "Two", "Ten" }, App.Titles(App.Playlist));
+
+                ViewTab();
+                App.Click("searchToolStripMenuItem");
+                frmMain.CollectionSearch.Controls["textTitle"].Text = "wind";
+                Press(frmMain.CollectionSearch, "buttonAdd");
+                Assert.Equal("wind", Tabs.SelectedTab.Text);
+                Assert.Equal(new[] { "Wind" }, App.Titles(App.Playlist));
+
+                // The browser opens at the folder it was left in.
+                ViewTab();
+                Properties.Settings.Default.BrowserPath = Path.Combine(Root, "O'Brien/Irish Songs");
+                App.Click("fileBrowserToolStripMenuItem");
+                frmMain.FilesBrowser.Items.Cast<ListViewItem>().Single(Item => Item.Text == "01 Rain.mp3").Selected = true;
+                App.Call(frmMain.FilesBrowser, "OnDoubleClick", EventArgs.Empty);
+                Assert.Equal("01 Rain.mp3", Tabs.SelectedTab.Text);
+                Assert.Equal(new[] { "Rain" }, App.Titles(App.Playlist));
+                Assert.Equal(5, Tabs.TabCount);
+            });
+        }
+
+        [Fact]
         public void DatabaseQuotesAliasesTrackNumbersAndUnreadableFiles()
         {
             Ui.Run(() =>

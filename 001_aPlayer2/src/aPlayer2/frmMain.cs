@@ -341,12 +341,19 @@ namespace aPlayer2
 
         private void BrowserAddToPlaylistToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            CurrentPlaylist.AddFromPath(FilesBrowser.GetSelected());
+            FilesBrowser_AddTrack(FilesBrowser.GetSelected());
         }
 
         private void FilesBrowser_AddTrack(string Path)
         {
-            CurrentPlaylist.AddFromPath(Path);
+            if (CurrentPlaylist == CollectionView)
+            {
+                CreatePlaylistFromListItem(Path);
+            }
+            else
+            {
+                CurrentPlaylist.AddFromPath(Path);
+            }
         }
 
         private void BrowserCreatePlaylistToolStripMenuItem1_Click(object sender, EventArgs e)
@@ -420,7 +427,14 @@ namespace aPlayer2
         {
             if (aPlayer2.frmMain.FilesCollection.treeCollection.SelectedNode != null)
             {
-                FilesCollection.AddToPlaylist(CurrentPlaylist, FilesCollection.treeCollection.SelectedNode);
+                if (CurrentPlaylist == CollectionView)
+                {
+                    CreatePlaylistFromNode(FilesCollection.treeCollection.SelectedNode);
+                }
+                else
+                {
+                    FilesCollection.AddToPlaylist(CurrentPlaylist, FilesCollection.treeCollection.SelectedNode);
+                }
             }
         }
 
@@ -439,6 +453,13 @@ namespace aPlayer2
 
         private void CollectionSearch_AddToPlaylist(string Query)
         {
+            PlayList CurrentPlaylist = this.CurrentPlaylist;
+
+            if (CurrentPlaylist == CollectionView)
+            {
+                CurrentPlaylist = CreatePlaylist(CollectionSearch.GetTitle(), true);
+            }
+
             CurrentPlaylist.AddTracksFromList(FileCollection.GetTracksFromCriteria(Query));
         }
 
