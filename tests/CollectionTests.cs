@@ -384,6 +384,34 @@ namespace aPlayer2.Tests
         }
 
         [Fact]
+        public void CollectionViewOpensEmptyTakesAFilterOnOneRowAndComesBackAfterARestart()
+        {
+            Ui.Run(() =>
+            {
+                App.Fresh();
+                App.Click("collectionViewToolStripMenuItem");
+                TabControl Tabs = App.Get<TabControl>("tabPlaylists");
+                Tabs.SelectedTab = Tabs.TabPages["tabCollectionView"];
+                PlayList View = App.Playlist;
+                Assert.Equal(0, View.VirtualListSize);
+
+                Scanned("viewfilter");
+                Tree.SelectedNode = Top("Second");
+                Assert.Equal(1, View.VirtualListSize);
+                TextBox Filter = App.Get<TextBox>("textSearch");
+                Filter.Text = "none";
+                Ui.WaitFor(() => View.VirtualListSize == 0);
+                Filter.Text = string.Empty;
+                Ui.WaitFor(() => View.VirtualListSize == 1);
+
+                // Exit from the menu, as a user leaves, then a start.
+                App.Click("exitToolStripMenuItem");
+                App.Restart();
+                Assert.NotNull(App.Get<TabControl>("tabPlaylists").TabPages["tabCollectionView"]);
+            });
+        }
+
+        [Fact]
         public void DatabaseQuotesAliasesTrackNumbersAndUnreadableFiles()
         {
             Ui.Run(() =>

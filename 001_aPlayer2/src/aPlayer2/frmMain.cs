@@ -333,6 +333,13 @@ namespace aPlayer2
 
         public static void AutoSizeColumns(ListView List)
         {
+            // Mono sizes a -1 column of a virtual list from its first row, and with no row it
+            // enumerates Items, which a virtual list refuses: an empty one keeps its widths.
+            if (List.VirtualMode && List.VirtualListSize == 0)
+            {
+                return;
+            }
+
             foreach (ColumnHeader Column in List.Columns)
             {
                 Column.Width = -1;
@@ -984,6 +991,7 @@ namespace aPlayer2
                 Properties.Settings.Default.FormWidth = Width;
                 Properties.Settings.Default.FormX = Left;
                 Properties.Settings.Default.FormY = Top;
+                Properties.Settings.Default.CollectionViewEnabled = CollectionView != null;
                 Properties.Settings.Default.SearchVisible = CollectionSearch != null;
                 Properties.Settings.Default.ArtistBrowserVisible = ArtistsBrowser != null;
                 Properties.Settings.Default.BrowserVisible = FilesBrowser != null;
