@@ -412,6 +412,20 @@ namespace aPlayer2.Tests
         }
 
         [Fact]
+        public void FileBrowserMenuWithNothingSelectedDoesNothing()
+        {
+            Ui.Run(() =>
+            {
+                App.Fresh();
+                App.Click("fileBrowserToolStripMenuItem");
+                App.Click("BrowserAddToPlaylistToolStripMenuItem");
+                App.Click("BrowserCreatePlaylistToolStripMenuItem1");
+                Assert.Equal(1, App.Get<TabControl>("tabPlaylists").TabCount);
+                Assert.Empty(App.Playlist.Items);
+            });
+        }
+
+        [Fact]
         public void DatabaseQuotesAliasesTrackNumbersAndUnreadableFiles()
         {
             Ui.Run(() =>

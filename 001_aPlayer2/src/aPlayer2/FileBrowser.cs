@@ -65,8 +65,8 @@ namespace aPlayer2 {
 
         public string GetSelected()
         {
-            // With nothing selected, this throws ArgumentOutOfRangeException. At the drive list
-            // the item text is already the drive root path.
+            // Callers check that an item is selected first. At the drive list the item text is
+            // already the drive root path.
             string selection = this.SelectedItems[0].Text;
             if (currentDirectory == null)
                 return selection;

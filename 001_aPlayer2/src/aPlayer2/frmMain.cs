@@ -348,7 +348,10 @@ namespace aPlayer2
 
         private void BrowserAddToPlaylistToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            FilesBrowser_AddTrack(FilesBrowser.GetSelected());
+            if (FilesBrowser.SelectedItems.Count > 0)
+            {
+                FilesBrowser_AddTrack(FilesBrowser.GetSelected());
+            }
         }
 
         private void FilesBrowser_AddTrack(string Path)
@@ -365,7 +368,10 @@ namespace aPlayer2
 
         private void BrowserCreatePlaylistToolStripMenuItem1_Click(object sender, EventArgs e)
         {
-            CreatePlaylistFromListItem(FilesBrowser.GetSelected());
+            if (FilesBrowser.SelectedItems.Count > 0)
+            {
+                CreatePlaylistFromListItem(FilesBrowser.GetSelected());
+            }
         }
 
         private void buttonNext_Click(object sender, EventArgs e)
