@@ -426,6 +426,25 @@ namespace aPlayer2.Tests
         }
 
         [Fact]
+        public void ArtistBrowserFollowsClearAndANewScan()
+        {
+            Ui.Run(() =>
+            {
+                App.Fresh();
+                Scanned("stale");
+                App.Click("artistBrowserToolStripMenuItem");
+                ArtistBrowser Artists = frmMain.ArtistsBrowser;
+
+                App.Click("clearToolStripMenuItem");
+                Ui.WaitFor(() => Database.Files.Count == 0);
+                Assert.Empty(Artists.Items);
+                frmMain.FilesCollection.AddFromPath(Path.GetDirectoryName(Media.Mp3(Media.Folder("stale2"), "01 Zed.mp3", 1, "Zed", "Last", "Zed", 1)));
+                Ui.WaitFor(() => Database.Files.Count == 1 && TopNodes().Length == 2);
+                Assert.Equal(new[] { "Zed" }, Artists.Items.Cast<ListViewItem>().Select(Item => Item.Text));
+            });
+        }
+
+        [Fact]
         public void DatabaseQuotesAliasesTrackNumbersAndUnreadableFiles()
         {
             Ui.Run(() =>
