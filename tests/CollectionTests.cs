@@ -315,6 +315,136 @@ namespace aPlayer2.Tests
         }
 
         [Fact]
+        public void AnUntaggedTrackKeepsTheTreeInEveryGrouping()
+        {
+            Ui.Run(() =>
+            {
+                App.Fresh();
+                // A valid MP3 with no tag is stored with an empty artist, album and genre.
+                string Root = Library("untagged");
+                byte[] Frame = new byte[417];
+                Frame[0] = 0xFF; Frame[1] = 0xFB; Frame[2] = 0x90;
+                File.WriteAllBytes(Path.Combine(Root, "untagged.mp3"), Enumerable.Repeat(Frame, 40).SelectMany(Bytes => Bytes).ToArray());
+                frmMain.FilesCollection.AddFromPath(Root);
+                Ui.WaitFor(() => Database.Files.Count == 6 && TopNodes().Length > 0);
+                Assert.Equal(new[] { "", "", "Alpha Band", "First", "Irish Songs", "O'Brien", "Second" }, TopNodes());
+                ComboBox GroupBy = App.Field<ComboBox>(frmMain.FilesCollection, "comboGroupBy");
+                GroupBy.SelectedItem = "Genre";
+                Ui.WaitFor(() => TopNodes().SequenceEqual(new[] { "", "Folk", "Rock" }));
+            });
+        }
+
+        [Fact]
+        public void DoubleClickOnAllMusicWithNoFilterAddsTheWholeCollection()
+        {
+            Ui.Run(() =>
+            {
+                App.Fresh();
+                Scanned("root");
+                Tree.SelectedNode = Tree.Nodes[0];
+                App.Call(frmMain.FilesCollection, "treeCollection_DoubleClick", Tree, EventArgs.Empty);
+                Assert.Equal(5, App.Playlist.Items.Count);
+            });
+        }
+
+        [Fact]
+        public void AddsWhileTheCollectionViewIsCurrentMakeAPlaylist()
+        {
+            Ui.Run(() =>
+            {
+                App.Fresh();
+                string Root = Scanned("viewadds");
+                App.Click("collectionViewToolStripMenuItem");
+                TabControl Tabs = App.Get<TabControl>("tabPlaylists");
+                Action ViewTab = () => Tabs.SelectedTab = Tabs.TabPages["tabCollectionView"];
+
+                ViewTab();
+                Tree.SelectedNode = Top("First");
+                App.Click("CollectionAddToPlaylistToolStripMenuItem");
+                Assert.Equal("First", Tabs.SelectedTab.Text);
+                Assert.Equal(new[] { "Two", "Ten" }, App.Titles(App.Playlist));
+
+                ViewTab();
+                App.Click("searchToolStripMenuItem");
+                frmMain.CollectionSearch.Controls["textTitle"].Text = "wind";
+                Press(frmMain.CollectionSearch, "buttonAdd");
+                Assert.Equal("wind", Tabs.SelectedTab.Text);
+                Assert.Equal(new[] { "Wind" }, App.Titles(App.Playlist));
+
+                // The browser opens at the folder it was left in.
+                ViewTab();
+                Properties.Settings.Default.BrowserPath = Path.Combine(Root, "O'Brien/Irish Songs");
+                App.Click("fileBrowserToolStripMenuItem");
+                frmMain.FilesBrowser.Items.Cast<ListViewItem>().Single(Item => Item.Text == "01 Rain.mp3").Selected = true;
+                App.Call(frmMain.FilesBrowser, "OnDoubleClick", EventArgs.Empty);
+                Assert.Equal("01 Rain.mp3", Tabs.SelectedTab.Text);
+                Assert.Equal(new[] { "Rain" }, App.Titles(App.Playlist));
+                Assert.Equal(5, Tabs.TabCount);
+            });
+        }
+
+        [Fact]
+        public void CollectionViewOpensEmptyTakesAFilterOnOneRowAndComesBackAfterARestart()
+        {
+            Ui.Run(() =>
+            {
+                App.Fresh();
+                App.Click("collectionViewToolStripMenuItem");
+                TabControl Tabs = App.Get<TabControl>("tabPlaylists");
+                Tabs.SelectedTab = Tabs.TabPages["tabCollectionView"];
+                PlayList View = App.Playlist;
+                Assert.Equal(0, View.VirtualListSize);
+
+                Scanned("viewfilter");
+                Tree.SelectedNode = Top("Second");
+                Assert.Equal(1, View.VirtualListSize);
+                TextBox Filter = App.Get<TextBox>("textSearch");
+                Filter.Text = "none";
+                Ui.WaitFor(() => View.VirtualListSize == 0);
+                Filter.Text = string.Empty;
+                Ui.WaitFor(() => View.VirtualListSize == 1);
+
+                // Exit from the menu, as a user leaves, then a start.
+                App.Click("exitToolStripMenuItem");
+                App.Restart();
+                Assert.NotNull(App.Get<TabControl>("tabPlaylists").TabPages["tabCollectionView"]);
+            });
+        }
+
+        [Fact]
+        public void FileBrowserMenuWithNothingSelectedDoesNothing()
+        {
+            Ui.Run(() =>
+            {
+                App.Fresh();
+                App.Click("fileBrowserToolStripMenuItem");
+                App.Click("BrowserAddToPlaylistToolStripMenuItem");
+                App.Click("BrowserCreatePlaylistToolStripMenuItem1");
+                Assert.Equal(1, App.Get<TabControl>("tabPlaylists").TabCount);
+                Assert.Empty(App.Playlist.Items);
+            });
+        }
+
+        [Fact]
+        public void ArtistBrowserFollowsClearAndANewScan()
+        {
+            Ui.Run(() =>
+            {
+                App.Fresh();
+                Scanned("stale");
+                App.Click("artistBrowserToolStripMenuItem");
+                ArtistBrowser Artists = frmMain.ArtistsBrowser;
+
+                App.Click("clearToolStripMenuItem");
+                Ui.WaitFor(() => Database.Files.Count == 0);
+                Assert.Empty(Artists.Items);
+                frmMain.FilesCollection.AddFromPath(Path.GetDirectoryName(Media.Mp3(Media.Folder("stale2"), "01 Zed.mp3", 1, "Zed", "Last", "Zed", 1)));
+                Ui.WaitFor(() => Database.Files.Count == 1 && TopNodes().Length == 2);
+                Assert.Equal(new[] { "Zed" }, Artists.Items.Cast<ListViewItem>().Select(Item => Item.Text));
+            });
+        }
+
+        [Fact]
         public void DatabaseQuotesAliasesTrackNumbersAndUnreadableFiles()
         {
             Ui.Run(() =>

@@ -89,8 +89,8 @@ namespace aPlayer2
             {
                 CollectionNode Node = new CollectionNode("Folder", (int)Folders.FieldValue(0), (string)Folders.FieldValue(1));
                 // The empty child is a placeholder so the tree shows an expand arrow; ExpandNode
-                // treats an empty first child text as "not loaded yet" and replaces it with real
-                // children.
+                // treats a first child that is not a CollectionNode as "not loaded yet" and
+                // replaces it with real children.
                 Node.Nodes.Add(string.Empty);
                 NewNodes.Add(Node);
                 Folders.MoveNext();
@@ -327,6 +327,7 @@ namespace aPlayer2
             // The status handler is removed here so the next AddFromPath does not attach it twice.
             Add_To_Collection.ProgressChanged -= new ProgressChangedEventHandler(Add_To_Collection_ProgressChanged);
             Database.CacheFiles();
+            if (frmMain.ArtistsBrowser != null) frmMain.ArtistsBrowser.Update();
 
             // Queued paths are scanned before the tree reloads, so the tree is refreshed once
             // after the last path.
@@ -414,6 +415,7 @@ namespace aPlayer2
 
             // This check can end after the one for new files, so it reloads the cache as well.
             Database.CacheFiles();
+            if (frmMain.ArtistsBrowser != null) frmMain.ArtistsBrowser.Update();
             LoadCollection();
         }
 
@@ -421,6 +423,7 @@ namespace aPlayer2
         {
             SqlCommand.Exec("DELETE FROM tabArtists; DELETE FROM tabAlbums; DELETE FROM tabArtistAlbums; DELETE FROM tabTracks; DELETE FROM tabFolders;");
             Database.CacheFiles();
+            if (frmMain.ArtistsBrowser != null) frmMain.ArtistsBrowser.Update();
             LoadCollection();
         }
 
@@ -507,9 +510,9 @@ namespace aPlayer2
 
         private void ExpandNode(CollectionNode Node)
         {
-            // A node whose first child already has text was expanded before, so its children are
-            // kept rather than queried again.
-            if (Node.Nodes[0].Text != string.Empty) return;
+            // A first child that is a CollectionNode, not the placeholder, means the node was
+            // expanded before (a real child's text may be empty), so its children are kept.
+            if (Node.Nodes[0] is CollectionNode) return;
 
             // The placeholder must be removed before real children are added, or an empty row
             // stays at the top of the list.
@@ -982,6 +985,7 @@ namespace aPlayer2
             this.Status("Checking for new files", -1);
 
             Database.CacheFiles();
+            if (frmMain.ArtistsBrowser != null) frmMain.ArtistsBrowser.Update();
             LoadCollection();
         }
 

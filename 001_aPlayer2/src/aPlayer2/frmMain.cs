@@ -333,6 +333,13 @@ namespace aPlayer2
 
         public static void AutoSizeColumns(ListView List)
         {
+            // Mono sizes a -1 column of a virtual list from its first row, and with no row it
+            // enumerates Items, which a virtual list refuses: an empty one keeps its widths.
+            if (List.VirtualMode && List.VirtualListSize == 0)
+            {
+                return;
+            }
+
             foreach (ColumnHeader Column in List.Columns)
             {
                 Column.Width = -1;
@@ -341,17 +348,30 @@ namespace aPlayer2
 
         private void BrowserAddToPlaylistToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            CurrentPlaylist.AddFromPath(FilesBrowser.GetSelected());
+            if (FilesBrowser.SelectedItems.Count > 0)
+            {
+                FilesBrowser_AddTrack(FilesBrowser.GetSelected());
+            }
         }
 
         private void FilesBrowser_AddTrack(string Path)
         {
-            CurrentPlaylist.AddFromPath(Path);
+            if (CurrentPlaylist == CollectionView)
+            {
+                CreatePlaylistFromListItem(Path);
+            }
+            else
+            {
+                CurrentPlaylist.AddFromPath(Path);
+            }
         }
 
         private void BrowserCreatePlaylistToolStripMenuItem1_Click(object sender, EventArgs e)
         {
-            CreatePlaylistFromListItem(FilesBrowser.GetSelected());
+            if (FilesBrowser.SelectedItems.Count > 0)
+            {
+                CreatePlaylistFromListItem(FilesBrowser.GetSelected());
+            }
         }
 
         private void buttonNext_Click(object sender, EventArgs e)
@@ -420,7 +440,14 @@ namespace aPlayer2
         {
             if (aPlayer2.frmMain.FilesCollection.treeCollection.SelectedNode != null)
             {
-                FilesCollection.AddToPlaylist(CurrentPlaylist, FilesCollection.treeCollection.SelectedNode);
+                if (CurrentPlaylist == CollectionView)
+                {
+                    CreatePlaylistFromNode(FilesCollection.treeCollection.SelectedNode);
+                }
+                else
+                {
+                    FilesCollection.AddToPlaylist(CurrentPlaylist, FilesCollection.treeCollection.SelectedNode);
+                }
             }
         }
 
@@ -439,6 +466,13 @@ namespace aPlayer2
 
         private void CollectionSearch_AddToPlaylist(string Query)
         {
+            PlayList CurrentPlaylist = this.CurrentPlaylist;
+
+            if (CurrentPlaylist == CollectionView)
+            {
+                CurrentPlaylist = CreatePlaylist(CollectionSearch.GetTitle(), true);
+            }
+
             CurrentPlaylist.AddTracksFromList(FileCollection.GetTracksFromCriteria(Query));
         }
 
@@ -594,7 +628,10 @@ namespace aPlayer2
         {
             if(CurrentPlaylist != CollectionView)
             {
-                CurrentPlaylist.AddTracksFromList(FileCollection.GetTracksFromCriteria(FileCollection.GetCriteria()));
+                // "All Music" with no filter gives no criteria: it adds every file, as the tree's
+                // Add To Playlist does.
+                string Criteria = FileCollection.GetCriteria();
+                CurrentPlaylist.AddTracksFromList(Criteria == string.Empty ? Database.AllFiles() : FileCollection.GetTracksFromCriteria(Criteria));
             }
         }
 
@@ -960,6 +997,7 @@ namespace aPlayer2
                 Properties.Settings.Default.FormWidth = Width;
                 Properties.Settings.Default.FormX = Left;
                 Properties.Settings.Default.FormY = Top;
+                Properties.Settings.Default.CollectionViewEnabled = CollectionView != null;
                 Properties.Settings.Default.SearchVisible = CollectionSearch != null;
                 Properties.Settings.Default.ArtistBrowserVisible = ArtistsBrowser != null;
                 Properties.Settings.Default.BrowserVisible = FilesBrowser != null;
