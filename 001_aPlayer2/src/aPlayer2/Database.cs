@@ -46,8 +46,8 @@ namespace aPlayer2
         }
 
         /// <summary>
-        /// Reloads Files from tabTracks. A new dictionary replaces the old one, so a worker still
-        /// enumerating the old one is not disturbed.
+        /// Reloads Files from tabTracks, and the artist browser's list. A new dictionary replaces the
+        /// old one, so a worker still enumerating the old one is not disturbed.
         /// </summary>
         public static void CacheFiles()
         {
@@ -63,6 +63,7 @@ namespace aPlayer2
                 rs.MoveNext();
             }
             Files = NewFiles;
+            if (frmMain.ArtistsBrowser != null) frmMain.ArtistsBrowser.Update();
         }
 
         /// <summary>Every cached track, for the "All Music" node.</summary>

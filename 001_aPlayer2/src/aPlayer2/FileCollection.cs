@@ -327,7 +327,6 @@ namespace aPlayer2
             // The status handler is removed here so the next AddFromPath does not attach it twice.
             Add_To_Collection.ProgressChanged -= new ProgressChangedEventHandler(Add_To_Collection_ProgressChanged);
             Database.CacheFiles();
-            if (frmMain.ArtistsBrowser != null) frmMain.ArtistsBrowser.Update();
 
             // Queued paths are scanned before the tree reloads, so the tree is refreshed once
             // after the last path.
@@ -415,7 +414,6 @@ namespace aPlayer2
 
             // This check can end after the one for new files, so it reloads the cache as well.
             Database.CacheFiles();
-            if (frmMain.ArtistsBrowser != null) frmMain.ArtistsBrowser.Update();
             LoadCollection();
         }
 
@@ -423,7 +421,6 @@ namespace aPlayer2
         {
             SqlCommand.Exec("DELETE FROM tabArtists; DELETE FROM tabAlbums; DELETE FROM tabArtistAlbums; DELETE FROM tabTracks; DELETE FROM tabFolders;");
             Database.CacheFiles();
-            if (frmMain.ArtistsBrowser != null) frmMain.ArtistsBrowser.Update();
             LoadCollection();
         }
 
@@ -985,7 +982,6 @@ namespace aPlayer2
             this.Status("Checking for new files", -1);
 
             Database.CacheFiles();
-            if (frmMain.ArtistsBrowser != null) frmMain.ArtistsBrowser.Update();
             LoadCollection();
         }
 
