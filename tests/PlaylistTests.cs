@@ -88,7 +88,7 @@ namespace aPlayer2.Tests
         }
 
         [Fact]
-        public void AFolderDroppedBesideTheTabsMakesAPlaylistNamedAfterItAndATabTakesWhatIsDroppedOnIt()
+        public void AFolderDroppedBesideTheTabsMakesAPlaylistNamedAfterItAndATabOrTheListTakesWhatIsDroppedOnItAlsoAfterAReorder()
         {
             Ui.Run(() =>
             {
@@ -98,7 +98,7 @@ namespace aPlayer2.Tests
                 Func<string, Point, DragEventArgs> Drop = (Path, Client) =>
                 {
                     Point Screen = Tabs.PointToScreen(Client);
-                    return new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { Path }), 0, Screen.X, Screen.Y, DragDropEffects.Copy, DragDropEffects.Copy);
+                    return new DragEventArgs(new DataObject(DataFormats.FileDrop, new[] { Path }), 0, Screen.X, Screen.Y, DragDropEffects.Copy, DragDropEffects.None);
                 };
 
                 App.Call("tabPlaylists_DragDrop", Tabs, Drop(Media.Folder("Mix"), new Point(Tabs.Width / 2, Tabs.Height - 10)));
@@ -113,6 +113,34 @@ namespace aPlayer2.Tests
                 App.Call("tabPlaylists_DragDrop", Tabs, Drop(Files[1], Center));
                 Assert.Equal("Default", Tabs.SelectedTab.Text);
                 Assert.Equal(new[] { "Noon" }, App.Titles(App.Playlist));
+
+                // Files from the desktop dropped on the track list itself.
+                PlayList List = App.Playlist;
+                DragEventArgs OnList = Drop(Files[2], Center);
+                App.Call(List, "listPlaylist_DragEnter", List, OnList);
+                Assert.Equal(DragDropEffects.Copy, OnList.Effect);
+                App.Call(List, "listPlaylist_DragDrop", List, OnList);
+                Assert.Equal(new[] { "Noon", "Dusk" }, App.Titles(List));
+
+                // A row dragged up and dropped inside the list, the pointer over the first row;
+                // then a file dragged from the File Browser onto the list is added.
+                Func<int, Point> OnRow = Row => List.PointToScreen(new Point(List.Items[Row].Bounds.X + 50, List.Items[Row].Bounds.Y + 5));
+                Cursor.Position = Point.Empty;
+                Cursor.Position = OnRow(0);
+                List.Items[1].Selected = true;
+                List.QueryContinueDrag += (Sender, e) => e.Action = DragAction.Drop;
+                App.Call(List, "listPlaylist_ItemDrag", List, new ItemDragEventArgs(MouseButtons.Left, List.Items[1]));
+                Assert.Equal(new[] { "Dusk", "Noon" }, App.Titles(List));
+
+                Properties.Settings.Default.BrowserPath = Media.Folder("Mix");
+                App.Click("fileBrowserToolStripMenuItem");
+                frmMain.FilesBrowser.Items.Cast<ListViewItem>().Single(Item => Item.Text == "1 Sunrise.wav").Selected = true;
+                DragEventArgs FromBrowser = new DragEventArgs(new DataObject("FileBrowser"), 0, OnRow(1).X, OnRow(1).Y, DragDropEffects.Copy, DragDropEffects.None);
+                App.Call(List, "listPlaylist_DragEnter", List, FromBrowser);
+                App.Call(List, "listPlaylist_DragOver", List, FromBrowser);
+                Assert.Equal(DragDropEffects.Copy, FromBrowser.Effect);
+                App.Call(List, "listPlaylist_DragDrop", List, FromBrowser);
+                Assert.Equal(new[] { "Dusk", "Noon", "Sunrise" }, App.Titles(List));
             });
         }
 

@@ -551,7 +551,7 @@ namespace aPlayer2
 			while (i <= e.Data.GetFormats().Length - 1) {
 				string s = e.Data.GetFormats()[i];
 				if (s != null) {
-					if (s == "System.String" | s == "Shell IDList Array") {
+					if (s == "System.String" | s == "Shell IDList Array" | s == "FileDrop") {
 						e.Effect = DragDropEffects.Copy;
 						return;
 					}
@@ -658,6 +658,8 @@ namespace aPlayer2
 			ReorderItem = (ListViewItem)e.Item;
 			CalculateReorderDiff();
 			DoDragDrop("ReorderTracks", DragDropEffects.Move);
+			// A drop inside the list raises no DragLeave: the reorder ends when the drag does.
+			DoneDragDrop();
 		}
 		
 		private ColumnHeader[] NewPlaylistColunms()
