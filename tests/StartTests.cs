@@ -33,23 +33,31 @@ namespace aPlayer2.Tests
                 }
                 Properties.Settings.Default.Reload();
                 string Folder = Media.Folder("Restart");
-                string[] Files = { Media.Wav(Folder, "a.wav", 2), Media.Wav(Folder, "b.wav", 2), Media.Wav(Folder, "c.wav", 2) };
+                string[] Files = { Media.Wav(Folder, "a.wav", 2), Media.Wav(Folder, "b.wav", 2), Media.Wav(Folder, "c.wav", 2, "Nina", "Pastel", "Cee"), Media.Wav(Folder, "d.wav", 2, "Miles", "Blue", "Dee") };
                 App.Playlist.AddFromPath(Files[0]);
                 App.Playlist.AddFromPath(Files[1]);
                 App.Click("newToolStripMenuItem");
                 App.Playlist.AddFromPath(Files[2]);
+                App.Playlist.AddFromPath(Files[3]);
+                // A filter left in the box at Exit.
+                App.Get<TextBox>("textSearch").Text = "nina";
+                Ui.WaitFor(() => App.Playlist.Items.Count == 1);
                 App.Click("showPanelToolStripMenuItem");
                 App.Click("fileBrowserToolStripMenuItem");
                 App.Main.SetBounds(150, 70, 700, 520);
                 Ui.Pump(100);
                 App.Get<SplitContainer>("splitContainerMain").SplitterDistance = 180;
+                // The side panel collapsed at Exit: its width to expand back to is kept.
+                CollapsableTab Panel = App.Get<CollapsableTab>("collapsableTabMain");
+                Panel.CurrentPage().Button.PerformClick();
+                Assert.True(Panel.Collapsed);
 
                 App.Restart();
 
                 TabControl Tabs = App.Get<TabControl>("tabPlaylists");
                 Assert.Equal(new[] { "Default", "Playlist 1" }, Tabs.TabPages.Cast<TabPage>().Select(Page => Page.Text));
                 Assert.Equal(new[] { Files[0], Files[1] }, frmMain.Playlists[Tabs.TabPages[0]].Items.Cast<PlayList.PlayListItem>().Select(Item => Item.FileName));
-                Assert.Equal(new[] { Files[2] }, frmMain.Playlists[Tabs.TabPages[1]].Items.Cast<PlayList.PlayListItem>().Select(Item => Item.FileName));
+                Assert.Equal(new[] { Files[2], Files[3] }, frmMain.Playlists[Tabs.TabPages[1]].Items.Cast<PlayList.PlayListItem>().Select(Item => Item.FileName));
                 Assert.Equal(new System.Drawing.Rectangle(150, 70, 700, 520), App.Main.Bounds);
                 Assert.True(App.Get<SplitContainer>("splitContainerPlaylist").Panel2Collapsed);
                 Assert.False(App.Get<ToolStripMenuItem>("showPanelToolStripMenuItem").Checked);

@@ -797,6 +797,8 @@ namespace aPlayer2
 		public void SavePlaylist()
 		{
 			int PlaylistID = GetPlaylistID(this.Name);
+			// While a filter is set Items holds only the matches: clearing it puts the whole list back.
+			Filter = string.Empty;
 			foreach (PlayListItem Item in Items) {
 				SqlCommand.Exec("INSERT INTO tabPlaylistItems (Playlist, [Index], Path) VALUES (" + PlaylistID + ", " + Item.Index + ", '" + Database.SqlSafe(Item.FileName) + "')");
 			}

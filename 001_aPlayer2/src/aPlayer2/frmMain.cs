@@ -964,7 +964,8 @@ namespace aPlayer2
                 Properties.Settings.Default.ArtistBrowserVisible = ArtistsBrowser != null;
                 Properties.Settings.Default.BrowserVisible = FilesBrowser != null;
                 Properties.Settings.Default.CollectionVisible = FilesCollection != null;
-                Properties.Settings.Default.SplitterWidth = splitContainerMain.SplitterDistance;
+                // A collapsed panel saves the width it expands back to.
+                Properties.Settings.Default.SplitterWidth = collapsableTabMain.Collapsed ? (int)splitContainerMain.Panel1.Tag : splitContainerMain.SplitterDistance;
 
                 Properties.Settings.Default.Save();
 
