@@ -21,6 +21,37 @@ namespace aPlayer2.Tests
         }
 
         [Fact]
+        public void TheSidePanelsPageButtonsCollapseExpandAndSwitchAndHidingAPageLeavesItOpen()
+        {
+            Ui.Run(() =>
+            {
+                App.Fresh();
+                App.Click("fileBrowserToolStripMenuItem");
+                CollapsableTab Panel = App.Get<CollapsableTab>("collapsableTabMain");
+                CollapsableTab.CollapsableTabPage Collection = Panel.GetPage("Collection"), Browser = Panel.GetPage("File Browser");
+                SplitContainer Splitter = App.Get<SplitContainer>("splitContainerMain");
+                int Width = Splitter.SplitterDistance;
+                Collection.Button.PerformClick();
+                Collection.Button.PerformClick();
+                Assert.True(Panel.Collapsed);
+
+                // Another page's button expands the panel on that page.
+                Browser.Button.PerformClick();
+                Assert.Equal(Width, Splitter.SplitterDistance);
+                Assert.Same(Browser, Panel.CurrentPage());
+                Assert.True(Browser.Visible && Browser.Button.Checked);
+                Assert.False(Collection.Visible || Collection.Button.Checked);
+
+                // Hiding a page while the first page is shown leaves that page open.
+                Collection.Button.PerformClick();
+                App.Click("fileBrowserToolStripMenuItem");
+                Assert.False(Panel.Collapsed);
+                Assert.Equal(Width, Splitter.SplitterDistance);
+                Assert.True(Collection.Visible && Collection.Button.Checked);
+            });
+        }
+
+        [Fact]
         public void ClosingAndStartingAgainBringsBackPlaylistsWindowPanelsAndSplitter()
         {
             Ui.Run(() =>

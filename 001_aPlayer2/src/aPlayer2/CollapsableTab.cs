@@ -118,9 +118,12 @@ namespace aPlayer2
                 Controls.Remove(Page);
                 Page.Button.Dispose();
                 Page.Dispose();
-                // FirstPage is the page whose caption sorts first. If that page is already
-                // selected, this call toggles Collapsed instead of switching pages.
-                SelectPage(FirstPage);
+                // FirstPage is the page whose caption sorts first. It is selected only when not
+                // already shown, as selecting the shown page would toggle Collapsed.
+                if (FirstPage != SelectedPage)
+                {
+                    SelectPage(FirstPage);
+                }
                 return true;
             }
             else
@@ -145,11 +148,11 @@ namespace aPlayer2
                 SelectedPage.Button.Checked = false;
             }
 
-            // While collapsed, any button just becomes the selected page and expands the panel.
-            // Page visibility is left unchanged and SelectedPageChanged is not raised.
-            if (Collapsed)
+            // While collapsed, another page's button first expands the panel on the shown page,
+            // then shows its own page below.
+            if (Collapsed && Page != SelectedPage)
             {
-                SelectedPage = Page;
+                SelectPage(SelectedPage);
             }
 
             if (Page == SelectedPage)
