@@ -46,6 +46,8 @@ namespace FMOD
         /// <summary>Guards every channel, sound and DSP: calls come from worker threads and the UI thread.</summary>
         internal static readonly object SyncRoot = new object();
         internal Channel[] Channels = new Channel[0];
+        /// <summary>The sounds created and not yet released, which close releases.</summary>
+        internal List<Sound> Sounds = new List<Sound>();
         private long Started;
 
         public RESULT init(int MaxChannels, INITFLAG Flags, IntPtr ExtraDriverData)
@@ -75,6 +77,7 @@ namespace FMOD
             {
                 // Not shared for delete, as on Windows, where the file of a stream can't be deleted.
                 Opened.Stream = new FileStream(Name, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
+                lock (SyncRoot) { Sounds.Add(Opened); }
                 Sound = Opened;
             }
             return Result;
@@ -194,11 +197,13 @@ namespace FMOD
             return RESULT.OK;
         }
 
+        /// <summary>Stops every channel and releases every sound, as the engine's sounds end with it.</summary>
         public RESULT close()
         {
             lock (SyncRoot)
             {
                 foreach (Channel Slot in Channels) { Slot.Stop(); }
+                foreach (Sound Open in Sounds.ToArray()) { Open.release(); }
             }
             return RESULT.OK;
         }
@@ -387,6 +392,7 @@ namespace FMOD
                     if (Slot.CurrentSound == this) { Slot.Stop(); }
                 }
                 Stream.Dispose();
+                Owner.Sounds.Remove(this);
                 Owner = null;
             }
             return RESULT.OK;
