@@ -75,7 +75,7 @@ namespace FMOD
             RESULT Result = Path.GetExtension(Name).ToLowerInvariant().StartsWith(".wav") ? Opened.ReadWaveHeader() : Opened.ReadTags();
             if (Result == RESULT.OK)
             {
-                // Not shared for delete, as on Windows, where the file of a stream can't be deleted.
+                // Not shared for delete, as the engine's stream on Windows; Mono deletes it all the same.
                 Opened.Stream = new FileStream(Name, FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
                 lock (SyncRoot) { Sounds.Add(Opened); }
                 Sound = Opened;
