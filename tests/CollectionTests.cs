@@ -380,6 +380,12 @@ namespace aPlayer2.Tests
                 Assert.Equal("01 Rain.mp3", Tabs.SelectedTab.Text);
                 Assert.Equal(new[] { "Rain" }, App.Titles(App.Playlist));
                 Assert.Equal(5, Tabs.TabCount);
+
+                // The tree's filter and Enter with nothing matching make no playlist.
+                ViewTab();
+                App.Field<TextBox>(frmMain.FilesCollection, "textFilter").Text = "zzz";
+                App.Call(frmMain.FilesCollection, "textFilter_KeyPress", null, new KeyPressEventArgs('\r'));
+                Assert.Equal(5, Tabs.TabCount);
             });
         }
 

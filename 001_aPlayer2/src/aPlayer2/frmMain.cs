@@ -775,12 +775,14 @@ namespace aPlayer2
         }
 
         /// <summary>
-        /// The new playlist is named from Details[1] of the first track; an empty array fails at
-        /// Tracks[0].
+        /// The new playlist is named from Details[1] of the first track; an empty array makes none.
         /// </summary>
         private void CreatePlaylistFromList(FileCollection.CollectionTrack[] Tracks)
         {
-            CreatePlaylist(Tracks[0].Details[1], true).AddTracksFromList(Tracks);
+            if (Tracks.Length > 0)
+            {
+                CreatePlaylist(Tracks[0].Details[1], true).AddTracksFromList(Tracks);
+            }
         }
 
         private void CreatePlaylistFromListItem(string Item)
