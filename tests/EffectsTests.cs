@@ -195,12 +195,16 @@ namespace aPlayer2.Tests
                 Counts.Cast<MenuItem>().Single(Item => Item.Text == "16 bands").PerformClick();
                 Assert.Equal("16 bands", Counts.Cast<MenuItem>().Single(Item => Item.Checked).Text);
 
-                // Both come back at the next start.
+                // Both come back at the next start, and the fire burns once a track plays.
+                Click();
                 Click();
                 App.Restart();
                 Visualization = App.Get<FmodVisualization>("fmodVisualization");
-                Assert.Equal(FmodVisualization.VisualizationTypes.SCOPE, Visualization.VisualizationType);
+                Assert.Equal(FmodVisualization.VisualizationTypes.FIRE, Visualization.VisualizationType);
                 Assert.Equal("16 bands", Visualization.ContextMenu.MenuItems.Cast<MenuItem>().Single(Item => Item.Checked).Text);
+                App.Get<CommandButton>("buttonPlay").PerformClick();
+                PlaybackTests.WaitPlaying(0);
+                Ui.WaitFor(() => Drawn(Visualization) != 0, 3000);
             });
         }
 

@@ -303,10 +303,13 @@ namespace aPlayer2
 
             UpdateBeatData();
 
-            // spectrum_normal is raised only in UpdateSpectrumData, so fire draws nothing until
-            // that has seen a level of at least 0.01.
+            // Fire draws nothing until a level of at least 0.01 has been seen. spectrum_normal is
+            // raised only in UpdateSpectrumData, so fire runs it until then.
             if (spectrum_normal < 0.01)
+            {
+                UpdateSpectrumData();
                 return;
+            }
 
             int WIDTH = Width, HEIGHT = Height; ;
             Random rand = new Random();
