@@ -129,7 +129,7 @@ namespace aPlayer2.Tests
         {
             Ui.Run(() =>
             {
-                Tracks(2.5, 2.5);
+                Tracks(2.5, 6, 3);
                 App.Click("crossfadeToolStripMenuItem");
                 Assert.True(App.Get<ToolStripMenuItem>("crossfadeToolStripMenuItem").Checked);
 
@@ -148,6 +148,14 @@ namespace aPlayer2.Tests
                 Assert.False(Playing(0) && Playing(1));
                 Assert.Equal(FmodSystem.Volume, FmodChannelVolume());
                 Assert.True(Properties.Settings.Default.CrossfadeEnabled);
+
+                // Turned off in the next fade, the incoming track plays on at full volume.
+                Ui.WaitFor(() => App.Field<System.Timers.Timer>(typeof(FmodSystem), "FadeTimer").Enabled);
+                App.Click("crossfadeToolStripMenuItem");
+                Ui.Pump(1500);
+                Assert.True(FmodSystem.IsPlaying);
+                Assert.Equal("Artist × Album 2 × Title 2", frmMain.CurrentTrackText);
+                Assert.Equal(FmodSystem.Volume, FmodChannelVolume());
             });
         }
 

@@ -320,6 +320,16 @@ namespace aPlayer2
             }
             else
             {
+                // A fade still running ends at once, as at its last tick: the incoming track plays
+                // on at full volume, and the stopped timer no longer fades the tracks after it.
+                if (FadeTimer.Enabled)
+                {
+                    FadeTimer.Stop();
+                    GetChannel(ChannelMix).setVolume(_Volume);
+                    FreeChannel(ref ChannelPlaying);
+                    ChannelPlaying = ChannelMix;
+                    DoneLoad();
+                }
                 FadeTimer = null;
 
                 if (IsPlaying)
