@@ -177,6 +177,9 @@ namespace aPlayer2.Tests
                 Tree.SelectedNode = Top("Second");
                 App.Call(frmMain.FilesCollection, "treeCollection_DoubleClick", Tree, EventArgs.Empty);
                 Assert.Equal(new[] { "Rain", "Wind", "Three" }, App.Titles(App.Playlist));
+                Tree.SelectedNode = null;
+                App.Click("CollectionCreatePlaylisttoolStripMenuItem");
+                Assert.Equal(1, App.Get<TabControl>("tabPlaylists").TabCount);
                 Tree.SelectedNode = Top("First");
                 App.Click("CollectionCreatePlaylisttoolStripMenuItem");
                 Assert.Equal("First", App.Get<TabControl>("tabPlaylists").SelectedTab.Text);
@@ -244,6 +247,12 @@ namespace aPlayer2.Tests
                 App.Click("createPlaylistFromAllToolStripMenuItem");
                 Assert.Equal("Alpha Band", Tabs.SelectedTab.Text);
                 Assert.Equal(new[] { "Three" }, App.Titles(App.Playlist));
+
+                // Its tab removed like a playlist's, the view no longer follows the tree.
+                Tabs.SelectedTab = Tabs.TabPages["tabCollectionView"];
+                App.Click("removeToolStripMenuItem");
+                Tree.SelectedNode = Top("First");
+                Assert.Null(App.Field<Delegate>(frmMain.FilesCollection, "NodeSelected"));
             });
         }
 
@@ -407,13 +416,52 @@ namespace aPlayer2.Tests
                 TextBox Filter = App.Get<TextBox>("textSearch");
                 Filter.Text = "none";
                 Ui.WaitFor(() => View.VirtualListSize == 0);
+                // Cleared, the filter is gone and the first row sizes the columns again.
                 Filter.Text = string.Empty;
                 Ui.WaitFor(() => View.VirtualListSize == 1);
+                Assert.Null(App.Field<object>(View, "SearchCache"));
+                Assert.True(View.Columns[1].Width > TextRenderer.MeasureText("Alpha Ba", View.Font).Width);
 
                 // Exit from the menu, as a user leaves, then a start.
                 App.Click("exitToolStripMenuItem");
                 App.Restart();
                 Assert.NotNull(App.Get<TabControl>("tabPlaylists").TabPages["tabCollectionView"]);
+
+                // With the collection tree closed, the view still closes.
+                App.Click("fileBrowserToolStripMenuItem");
+                App.Click("collectionToolStripMenuItem");
+                Assert.Null(frmMain.FilesCollection);
+                App.Click("collectionViewToolStripMenuItem");
+                Assert.Null(App.Get<TabControl>("tabPlaylists").TabPages["tabCollectionView"]);
+            });
+        }
+
+        [Fact]
+        public void RandomInTheCollectionViewPicksFromTheWholeOfALargeCollection()
+        {
+            Ui.Run(() =>
+            {
+                App.Fresh();
+                FileCollection Collection = frmMain.FilesCollection;
+                int Artist = Collection.GetArtistID("Many"), Album = Collection.GetAlbumID("Many"), Genre = Collection.GetGenreID(string.Empty);
+                SqlCommand.Exec("BEGIN");
+                for (int i = 0; i < 200; i++)
+                {
+                    Collection.AddTrack(Artist, Album, "T" + i, (i + 1).ToString(), Genre, 1000, "/many/" + i + ".mp3", 0);
+                }
+                SqlCommand.Exec("COMMIT");
+                Database.CacheFiles();
+                App.Click("collectionViewToolStripMenuItem");
+                TabControl Tabs = App.Get<TabControl>("tabPlaylists");
+                Tabs.SelectedTab = Tabs.TabPages["tabCollectionView"];
+                Ui.Pump(300);
+
+                // Rows are built as they are shown or picked, and a pick near the end builds up to the last.
+                PlayList View = App.Playlist;
+                for (int i = 0; i < 100; i++)
+                {
+                    Assert.StartsWith("/many/", View.GetRandomTrack().FileName);
+                }
             });
         }
 

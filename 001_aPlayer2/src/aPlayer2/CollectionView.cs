@@ -97,12 +97,12 @@ namespace aPlayer2
                 s = new Random().Next(Cache.Count);
 
             // Rows are built lazily, so the cache may stop short of s. It is filled up to s plus
-            // the current window size. Example: window 10..40 gives difference 30, so s = 500
-            // requests 470..530 and rows up to 530 are built.
+            // the current window size, or to the last row. Example: window 10..40 gives difference
+            // 30, so s = 500 requests 470..530 and rows up to 530 are built.
             if (s >= Cache.Count)
             {
                 int difference = BottomIndex - TopIndex;
-                listPlaylist_CacheVirtualItems(this, new CacheVirtualItemsEventArgs(s - difference, s + difference));
+                listPlaylist_CacheVirtualItems(this, new CacheVirtualItemsEventArgs(s - difference, Math.Min(s + difference, AllItems.Length - 1)));
             }
 
             PlayListItem track = Cache[s];
@@ -288,9 +288,10 @@ namespace aPlayer2
         {
             set
             {
-                // The text is lowercased and wrapped in wildcards, e.g. "Abc" becomes "*abc*". A
-                // null value throws.
-                value = "*" + value.ToLower() + "*";
+                // The text is lowercased and wrapped in wildcards, e.g. "Abc" becomes "*abc*", and
+                // an empty text stays empty. A null value throws.
+                if (value != string.Empty)
+                    value = "*" + value.ToLower() + "*";
                 if (_Filter != value)
                 {
                     _Filter = value;
@@ -298,6 +299,9 @@ namespace aPlayer2
                     {
                         BeginUpdate();
                         Cache = new List<PlayListItem>();
+                        // As in Refresh, the first row is built before the columns are sized.
+                        if (AllItems.Length > 0)
+                            Cache.Add(GetItem(0));
                         SearchCache = null;
                         VirtualListSize = AllItems.Length;
 

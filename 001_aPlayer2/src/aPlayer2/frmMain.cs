@@ -669,7 +669,8 @@ namespace aPlayer2
                 tabPlaylists.TabPages.Remove(tabPlaylists.TabPages["tabCollectionView"]);
                 CollectionView.PlayTrack -= new Action<PlayList.PlayListItem>(PlayTrack);
                 CollectionView.Status -= new Action<string, int>(UpdateStatus);
-                FilesCollection.NodeSelected -= new NoArgsHandler(CollectionView.Refresh);
+                // The collection tree may have been closed first.
+                if (FilesCollection != null) FilesCollection.NodeSelected -= new NoArgsHandler(CollectionView.Refresh);
                 CollectionView = null;
             }
         }
@@ -801,6 +802,8 @@ namespace aPlayer2
 
         private void CreatePlaylistFromNode(TreeNode Node)
         {
+            // With no node selected there is nothing to add, and no playlist is made.
+            if (Node == null) return;
             FilesCollection.AddToPlaylist(CreatePlaylist(Node.Text, true) as PlayList, Node);
             tabPlaylists.SelectedTab = tabPlaylists.TabPages[tabPlaylists.TabCount - 1];
         }
@@ -836,6 +839,7 @@ namespace aPlayer2
             else if(CollectionView != null)
             {
                 CurrentPlaylist = CollectionView;
+                if (FilesCollection != null) FilesCollection.NodeSelected -= new NoArgsHandler(CollectionView.Refresh);
                 CollectionView = null;
                 collectionViewToolStripMenuItem.Checked = false;
             }
