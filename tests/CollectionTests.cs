@@ -132,13 +132,19 @@ namespace aPlayer2.Tests
                 App.Fresh();
                 string Root = Library("tree");
 
-                // A folder dropped on the empty collection is scanned.
+                // Typing in the filter of the empty collection keeps one first-run button, and a
+                // folder dropped on it is scanned, which removes the button.
+                TextBox Filter = App.Field<TextBox>(frmMain.FilesCollection, "textFilter");
+                Filter.Text = "x";
+                Filter.Text = string.Empty;
+                Assert.Single(frmMain.FilesCollection.Controls.Find("buttonFirstRun", false));
                 Assert.False(Tree.Visible);
                 DataObject Drop = new DataObject(DataFormats.FileDrop, new[] { Root });
                 App.Call(frmMain.FilesCollection, "treeCollection_DragDrop", Tree,
                     new DragEventArgs(Drop, 0, 0, 0, DragDropEffects.Copy, DragDropEffects.Copy));
                 Ui.WaitFor(() => TopNodes().Length == 5);
                 Assert.True(Tree.Visible);
+                Assert.Empty(frmMain.FilesCollection.Controls.Find("buttonFirstRun", false));
 
                 ComboBox GroupBy = App.Field<ComboBox>(frmMain.FilesCollection, "comboGroupBy");
                 GroupBy.SelectedItem = "Artist";
@@ -161,7 +167,6 @@ namespace aPlayer2.Tests
 
                 // Spaces in the filter match anything: "alpha sec" finds the folder Alpha Band/Second.
                 GroupBy.SelectedItem = "Artist/Album";
-                TextBox Filter = App.Field<TextBox>(frmMain.FilesCollection, "textFilter");
                 Filter.Text = "alpha sec";
                 Ui.WaitFor(() => TopNodes().SequenceEqual(new[] { "Alpha Band", "Second" }));
 
@@ -206,6 +211,8 @@ namespace aPlayer2.Tests
                 string Ten = Path.Combine(Root, "Alpha Band/First/10 Ten.mp3");
                 File.Delete(Ten);
                 string Sun = Media.Mp3(Path.Combine(Root, "O'Brien/Irish Songs"), "03 Sun.mp3", 1, "O'Brien", "Irish Songs", "Sun", 3, "Folk");
+                // A file whose tags can't be read is left out, as a scan leaves it out.
+                File.WriteAllBytes(Path.Combine(Root, "O'Brien/bad.mp3"), Enumerable.Repeat((byte)0x41, 4096).ToArray());
 
                 App.Click("rescanToolStripMenuItem");
                 Ui.WaitFor(() => Database.Files.ContainsKey(Sun) && !Database.Files.ContainsKey(Ten) && !App.Status.Contains("Checking"));
@@ -533,6 +540,7 @@ namespace aPlayer2.Tests
                 Collection.AddFromPath(Folder);
                 Ui.WaitFor(() => Database.Files.Count == 4);
                 Assert.False(Database.Files.ContainsKey(Path.Combine(Folder, "bad.mp3")));
+                Assert.Equal(new[] { "4", "Good", "Album", "Fine" }, FileCollection.FileInfo(Path.Combine(Folder, "good.mp3")).Take(4));
             });
         }
     }

@@ -204,10 +204,12 @@ namespace aPlayer2
             fileUtility.BuildFileList();
 
             // The parent of the scanned folder is stored with Parent = 0 so GetFolderID's
-            // recursion stops there and every folder below it gets a real parent ID.
-            RecordSet rs = new RecordSet("SELECT ID FROM tabFolders WHERE Path = '" + Database.SqlSafe(Directory.GetParent(source).FullName) + "';");
+            // recursion stops there and every folder below it gets a real parent ID. A drive root
+            // has no parent, and an empty path stands for it.
+            string parentPath = ParentPath(new DirectoryInfo(source));
+            RecordSet rs = new RecordSet("SELECT ID FROM tabFolders WHERE Path = '" + Database.SqlSafe(parentPath) + "';");
             if (rs.EOF)
-                SqlCommand.Exec("INSERT INTO tabFolders (Path, Parent, Name) VALUES ('" + Database.SqlSafe(Directory.GetParent(source).FullName) + "', 0, '" + Database.SqlSafe((new DirectoryInfo(source)).Name) + "');");
+                SqlCommand.Exec("INSERT INTO tabFolders (Path, Parent, Name) VALUES ('" + Database.SqlSafe(parentPath) + "', 0, '" + Database.SqlSafe((new DirectoryInfo(source)).Name) + "');");
 
             rs = null;
             int completed = 0;
@@ -453,6 +455,8 @@ namespace aPlayer2
 
         private void DoFirstRun()
         {
+            // The button and its handlers are made once while the collection stays empty.
+            if (FirstRun != null && !FirstRun.IsDisposed) return;
             treeCollection.Visible = false;
             FirstRun = new CommandButton();
             FirstRun.Location = new System.Drawing.Point(3, 25);
@@ -558,7 +562,8 @@ namespace aPlayer2
 
         public static string[] FileInfo(string Path)
         {
-            RecordSet rs = new RecordSet("SELECT Track, tabArtists.Artist, tabAlbums.Album, Title, Length FROM tabTracks INNER JOIN tabArtists ON tabArtists.ID = tabTracks.Artist INNER JOIN tabAlbums ON tabAlbums.ID = tabTracks.Album WHERE Path = '" + Database.SqlSafe(Path) + "';");
+            // The casts make RecordSet read Track and Length as strings, as Database.CacheFiles does.
+            RecordSet rs = new RecordSet("SELECT CAST(Track AS TEXT), tabArtists.Artist, tabAlbums.Album, Title, CAST(Length AS TEXT) FROM tabTracks INNER JOIN tabArtists ON tabArtists.ID = tabTracks.Artist INNER JOIN tabAlbums ON tabAlbums.ID = tabTracks.Album WHERE Path = '" + Database.SqlSafe(Path) + "';");
             if (!rs.EOF)
                 return new string[] { (string)rs.FieldValue(0), (string)rs.FieldValue(1), (string)rs.FieldValue(2), (string)rs.FieldValue(3), (string)rs.FieldValue(4) };
             return null;
@@ -677,7 +682,7 @@ namespace aPlayer2
                 DirectoryInfo di = new DirectoryInfo(Path);
                 // Recurses up the directory chain until it reaches a path already in tabFolders; a
                 // folder with no known ancestor gets 0 and is not inserted.
-                int ParentID = this.GetFolderID(di.Parent.FullName);
+                int ParentID = this.GetFolderID(ParentPath(di));
                 if (ParentID > 0)
                 {
                     SqlCommand.Exec("INSERT INTO tabFolders (Path, Parent, Name) VALUES ('" + Database.SqlSafe(Path) + "', " + ParentID + ", '" + Database.SqlSafe(di.Name) + "');");
@@ -685,6 +690,11 @@ namespace aPlayer2
                 }
             }
             return FolderID;
+        }
+
+        private static string ParentPath(DirectoryInfo Folder)
+        {
+            return Folder.Parent == null ? string.Empty : Folder.Parent.FullName;
         }
 
         public int GetTrackID(string Path)
@@ -931,37 +941,40 @@ namespace aPlayer2
                         if (this.GetTrackID(file).Equals(0))
                         {
                             TagLibWrapper Tag = new TagLibWrapper(file);
-
-                            int ArtistID = 0;
-                            if (!Artists.TryGetValue(Tag.Artist, out ArtistID))
+                            // A file whose tags can't be read is left out, as a scan leaves it out.
+                            if (!Tag.Error)
                             {
-                                ArtistID = GetArtistID(Tag.Artist);
-                                Artists.Add(Tag.Artist, ArtistID);
-                            }
+                                int ArtistID = 0;
+                                if (!Artists.TryGetValue(Tag.Artist, out ArtistID))
+                                {
+                                    ArtistID = GetArtistID(Tag.Artist);
+                                    Artists.Add(Tag.Artist, ArtistID);
+                                }
 
-                            int AlbumID = 0;
-                            if (!Albums.TryGetValue(Tag.Album, out AlbumID))
-                            {
-                                AlbumID = GetAlbumID(Tag.Album);
-                                Albums.Add(Tag.Album, AlbumID);
-                            }
+                                int AlbumID = 0;
+                                if (!Albums.TryGetValue(Tag.Album, out AlbumID))
+                                {
+                                    AlbumID = GetAlbumID(Tag.Album);
+                                    Albums.Add(Tag.Album, AlbumID);
+                                }
 
-                            int ArtistAlbumID = 0;
-                            if (!AlbumArtists.TryGetValue(new KeyValuePair<int, int>(ArtistID, AlbumID), out ArtistAlbumID))
-                            {
-                                ArtistAlbumID = this.GetArtistAlbumID(ArtistID, AlbumID);
-                                AlbumArtists.Add(new KeyValuePair<int, int>(ArtistID, AlbumID), ArtistAlbumID);
-                            }
+                                int ArtistAlbumID = 0;
+                                if (!AlbumArtists.TryGetValue(new KeyValuePair<int, int>(ArtistID, AlbumID), out ArtistAlbumID))
+                                {
+                                    ArtistAlbumID = this.GetArtistAlbumID(ArtistID, AlbumID);
+                                    AlbumArtists.Add(new KeyValuePair<int, int>(ArtistID, AlbumID), ArtistAlbumID);
+                                }
 
-                            int GenreID = 0;
-                            if (!Genres.TryGetValue(Tag.Genre, out GenreID))
-                            {
-                                GenreID = GetGenreID(Tag.Genre);
-                                Genres.Add(Tag.Genre, GenreID);
-                            }
+                                int GenreID = 0;
+                                if (!Genres.TryGetValue(Tag.Genre, out GenreID))
+                                {
+                                    GenreID = GetGenreID(Tag.Genre);
+                                    Genres.Add(Tag.Genre, GenreID);
+                                }
 
-                            AddTrack(ArtistID, AlbumID, Tag.Title, Tag.Track, GenreID,
-                                Tag.Length, file, Folders[(new FileInfo(file)).DirectoryName]);
+                                AddTrack(ArtistID, AlbumID, Tag.Title, Tag.Track, GenreID,
+                                    Tag.Length, file, Folders[(new FileInfo(file)).DirectoryName]);
+                            }
                         }
                     }
 

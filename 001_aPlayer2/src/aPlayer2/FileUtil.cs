@@ -22,20 +22,20 @@ namespace aPlayer2
 
         private void AddFiles(DirectoryInfo srcPath)
         {
-            try
+            // The srcPath argument is ignored; files come only from folders already in
+            // FolderList. An unreadable folder is skipped, and the later folders are still read.
+            foreach (DirectoryInfo info in this.FolderList)
             {
-                // The srcPath argument is ignored; files come only from folders already in
-                // FolderList. One unreadable folder stops gathering for all later folders.
-                foreach (DirectoryInfo info in this.FolderList)
+                try
                 {
                     foreach (FileInfo info2 in info.GetFiles())
                     {
                         this.FileList.Add(info2.FullName);
                     }
                 }
-            }
-            catch (UnauthorizedAccessException)
-            {
+                catch (UnauthorizedAccessException)
+                {
+                }
             }
         }
 

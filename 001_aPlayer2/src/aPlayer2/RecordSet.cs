@@ -42,6 +42,11 @@ namespace aPlayer2 {
                         KeyValuePair<string, object>[] CurrentRecord = new KeyValuePair<string, object>[FieldCount];
 
                         for (int i = 0; i < FieldCount; i++) {
+                            // A NULL value is stored as null.
+                            if (rd.IsDBNull(i)) {
+                                CurrentRecord[i] = new KeyValuePair<string, object>(Fields[i], null);
+                                continue;
+                            }
                             // Columns whose declared type name is one of these integer names are
                             // read with GetInt32 and stored boxed as int. Every other type is read
                             // with GetString.
