@@ -286,8 +286,36 @@ namespace aPlayer2.Tests
                     DoubleClick(Folder);
                 }
                 Assert.Equal(new[] { "..", "01 Rain.mp3", "02 Wind.mp3" }, Browser.Items.Cast<ListViewItem>().Select(Item => Item.Text).OrderBy(Text => Text));
+                Assert.Equal(Path.Combine(Root, "O'Brien/Irish Songs"), Properties.Settings.Default.BrowserPath);
                 DoubleClick("02 Wind.mp3");
                 Assert.Equal(new[] { "Wind" }, App.Titles(App.Playlist));
+
+                // Back in a folder that lost rows since it was left, the row left from is selected.
+                string Shrink = Media.Folder("browse-shrink");
+                foreach (string Name in new[] { "a", "b", "c" })
+                {
+                    Media.Folder("browse-shrink/" + Name + "/inner");
+                }
+                App.Click("fileBrowserToolStripMenuItem");
+                Properties.Settings.Default.BrowserPath = Shrink;
+                App.Click("fileBrowserToolStripMenuItem");
+                Browser = frmMain.FilesBrowser;
+                string Last = Browser.Items[Browser.Items.Count - 1].Text;
+                DoubleClick(Last);
+                foreach (string Name in new[] { "a", "b", "c" }.Where(Name => Name != Last))
+                {
+                    Directory.Delete(Path.Combine(Shrink, Name), true);
+                }
+                DoubleClick("..");
+                Assert.Equal(Shrink, Browser.currentDirectory.FullName);
+                Assert.Equal(Last, Browser.SelectedItems[0].Text);
+
+                // A folder deleted while shown leads up to the nearest folder still there.
+                DoubleClick(Last);
+                DoubleClick("inner");
+                Directory.Delete(Path.Combine(Shrink, Last), true);
+                DoubleClick("..");
+                Assert.Equal(Shrink, Browser.currentDirectory.FullName);
             });
         }
 

@@ -116,8 +116,8 @@ namespace aPlayer2 {
                 // Add the parent directory
                 this.Items.Add("..");
 
-                // On denied access, LoadSelection("..") reloads the parent from scratch, and that
-                // clears any items already added.
+                // On denied access, or a folder gone before it is listed, LoadSelection("..")
+                // reloads the parent from scratch, and that clears any items already added.
                 try
                 {
                     // Add the directories
@@ -132,6 +132,10 @@ namespace aPlayer2 {
                 catch (UnauthorizedAccessException)
                 {
                     // If there is no permission to load the current directory, redirect to the parent folder
+                    LoadSelection("..");
+                }
+                catch (IOException)
+                {
                     LoadSelection("..");
                 }
             }
@@ -172,13 +176,14 @@ namespace aPlayer2 {
                     browserViews.Add(currentDirectory.FullName, currentView);
 
                     // GetDirectories treats the name as a search pattern. The first match is
-                    // entered.
+                    // entered, and its full path is saved.
                     currentDirectory = currentDirectory.GetDirectories(srcFolder)[0];
+                    aPlayer2.Properties.Settings.Default.BrowserPath = currentDirectory.FullName;
                 }
             }
             LoadDirectory();
-            // Restoring happens only for folders, because drive items arrive asynchronously. The
-            // stored indices assume the folder's contents have not changed.
+            // Restoring happens only for folders, because drive items arrive asynchronously. A
+            // folder that lost rows since gets its last row instead of a stored index past it.
             if (currentDirectory != null)
                 if (browserViews.ContainsKey(currentDirectory.FullName))
                 {
@@ -186,8 +191,8 @@ namespace aPlayer2 {
                     FileBrowserView lastView; // Last position of the current directory
                     if (browserViews.TryGetValue(currentDirectory.FullName, out lastView))
                     {
-                        this.Items[lastView.Selection].Selected = true;
-                        this.TopItem = this.Items[lastView.ViewPosition];
+                        this.Items[Math.Min(lastView.Selection, this.Items.Count - 1)].Selected = true;
+                        this.TopItem = this.Items[Math.Min(lastView.ViewPosition, this.Items.Count - 1)];
                     }
                 }
         }
