@@ -64,7 +64,9 @@ namespace aPlayer2.Tests
             {
                 PlayList Playlist = Tracks(3, 2, 2);
 
-                // A double click on the first track plays it.
+                // A double click plays the selected track, the first when none is selected.
+                App.Call(Playlist, "listPlaylist_DoubleClick", Playlist, EventArgs.Empty);
+                WaitPlaying(0);
                 Playlist.Items[0].Selected = true;
                 App.Call(Playlist, "listPlaylist_DoubleClick", Playlist, EventArgs.Empty);
                 WaitPlaying(0);
@@ -121,6 +123,11 @@ namespace aPlayer2.Tests
                 Assert.False(FmodSystem.Pause);
                 Assert.InRange(FmodSystem.Position, 7000, 8500);
                 Ui.WaitFor(() => Bar.Value >= 70);
+
+                // Dragged on past the bar's end, the track stays where the drag left the bar.
+                Drag(Bar.ProgressBar, 1.2);
+                Assert.True(FmodSystem.IsPlaying);
+                Assert.InRange(FmodSystem.Position, 0, 1500);
             });
         }
 
@@ -189,9 +196,21 @@ namespace aPlayer2.Tests
                 Press("buttonPlay");
                 WaitPlaying(0);
 
-                Drag(App.Get<VolumeTrackBar>("trackVolume"), 0.4);
+                VolumeTrackBar Slider = App.Get<VolumeTrackBar>("trackVolume");
+                Drag(Slider, 0.4);
                 Assert.InRange(FmodSystem.Volume, 0.35f, 0.45f);
                 Assert.Equal(FmodSystem.Volume, FmodChannelVolume());
+
+                // Held still, the slider moves the volume once, not at each tick of its timer.
+                int Scrolls = 0;
+                Slider.Scroll += (Sender, e) => Scrolls++;
+                MouseEventArgs Held = new MouseEventArgs(MouseButtons.Left, 1, 45, Slider.Height / 2, 0);
+                Cursor.Position = Slider.PointToScreen(new Point(45, Slider.Height / 2));
+                App.Call(Slider, "OnMouseDown", Held);
+                Ui.Pump(300);
+                App.Call(Slider, "OnMouseUp", Held);
+                Assert.Equal(1, Scrolls);
+                Assert.Equal(0.6f, FmodSystem.Volume, 3);
 
                 float Volume = FmodSystem.Volume;
                 App.Restart();

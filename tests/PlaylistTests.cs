@@ -84,6 +84,16 @@ namespace aPlayer2.Tests
 
                 App.Click("clearToolStripMenuItem1");
                 Assert.Empty(List.Items);
+
+                // Cleared while the track just played is being queued, the list stays empty and
+                // the track plays, its queueing run to the end.
+                bool Queued = false;
+                FmodSystem.QueuedTrack += () => Queued = true;
+                Filled(Album("Alpha"));
+                App.Call("PlayTrack", List.Items[0]);
+                App.Click("clearToolStripMenuItem1");
+                Ui.WaitFor(() => Queued && App.Status.Contains("Playing: Alpha × First × Sunrise"));
+                Assert.Empty(List.Items);
             });
         }
 

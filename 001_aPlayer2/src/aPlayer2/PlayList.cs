@@ -355,7 +355,8 @@ namespace aPlayer2
 
 			var track = CurrentTrack;
 
-			if (frmMain._ActivePlaylist == this) {
+			// An active playlist emptied while its track loads has no track to mark.
+			if (frmMain._ActivePlaylist == this && track != null) {
 				
 				// "00:00" means the stored length was zero. The length measured at load is written
 				// back to the item and to the database.
@@ -482,10 +483,10 @@ namespace aPlayer2
 		{
 			if (Items.Count > 0) {
 				try {
-					// With no selection, SelectedItems[0] throws ArgumentOutOfRangeException,
-					// which this catch does not handle.
+					// With no selection, SelectedItems[0] throws ArgumentOutOfRangeException, and
+					// the first track is taken instead.
 					CurrentTrack = (PlayListItem)SelectedItems[0];
-				} catch (IndexOutOfRangeException) {
+				} catch (ArgumentOutOfRangeException) {
 					CurrentTrack = SelectedTrack();
 				}
 				PlayTrack.Invoke(SelectedTrack());

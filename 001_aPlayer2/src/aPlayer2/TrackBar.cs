@@ -135,7 +135,7 @@ namespace aPlayer2
 				// This is the inverse of HorizontalPosition: cursor X 50 of Width 200 with Maximum
 				// 120 gives Value 30.
 				int Value = (int)((Position / this.Width) * _Maximum);
-				if (Value != _Position) {
+				if (Value != _Value) {
 					this.Value = Value;
 					this.Scroll(this, new EventArgs());
 				}
@@ -153,7 +153,7 @@ namespace aPlayer2
 				// cursor Y 25 give 75.
 				double Position = this.Height - P.Y;
 				int Value = (int)((Position / this.Height) * _Maximum);
-				if (Value != _Position) {
+				if (Value != _Value) {
 					this.Value = Value;
 					this.Scroll(this, new EventArgs());
 				}

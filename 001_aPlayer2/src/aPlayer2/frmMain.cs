@@ -298,12 +298,12 @@ namespace aPlayer2
             FmodSystem.PlayTrack();
 
             // NextTrack is read here only to find the upcoming file name. Whether it also moves
-            // the playlist cursor depends on PlayList.
-            string NextPath = ActivePlaylist.NextTrack().FileName;
+            // the playlist cursor depends on PlayList. A playlist emptied meanwhile has none.
+            string NextPath = ActivePlaylist.NextTrack()?.FileName;
 
             // LastDecode holds the last file sent to DecodeTrack, which keeps the same file from
             // being decoded twice.
-            if (NextPath != FmodSystem.LastDecode)
+            if (NextPath != null && NextPath != FmodSystem.LastDecode)
             {
                 // The extension check is case-sensitive, so ".M4A" is not pre-decoded.
                 if (NextPath.EndsWith(".m4a") || NextPath.EndsWith(".aac"))
@@ -2001,9 +2001,9 @@ namespace aPlayer2
             {
                 NewPosition = (int)(((float)MousePostion.X / (float)P.Width) * CurrentTrackLength);
 
-                // A zero or negative result, meaning the cursor is at or left of the bar start,
-                // leaves the position unchanged.
-                if (NewPosition > 0)
+                // A result at or left of the bar start, or past its end, leaves the position
+                // unchanged.
+                if (NewPosition > 0 && NewPosition <= CurrentTrackLength)
                 {
                     FmodSystem.Position = NewPosition;
                     P.Value = (int)(((float)NewPosition / (float)CurrentTrackLength) * 100);
