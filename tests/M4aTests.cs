@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
 using Xunit;
@@ -33,6 +34,12 @@ namespace aPlayer2.Tests
             return Copy;
         }
 
+        /// <summary>Whether a decode of the M4A of this name lies in Temp.</summary>
+        private static bool Decoded(string Temp, string Name)
+        {
+            return Directory.GetFiles(Temp, Name + "-*-aPlayerOut.wav").Length > 0;
+        }
+
         private static void Add(string Path)
         {
             App.Call(App.Main, "FilesBrowser_AddTrack", Path);
@@ -49,7 +56,7 @@ namespace aPlayer2.Tests
                 Add(Media.Wav(Media.Folder("m4a"), "three.wav", 1, "A", "B", "Three"));
 
                 App.Call("PlayTrack", App.Playlist.Items[0]);
-                Ui.WaitFor(() => File.Exists(Path.Combine(Temp, "ahead.m4a-aPlayerOut.wav")));
+                Ui.WaitFor(() => Decoded(Temp, "ahead.m4a"));
                 Assert.Equal(0, App.Playlist.CurrentTrack.Index);
 
                 Ui.WaitFor(() => App.Status.Contains("Playing: M4a Artist × M4a Album × M4a Title × "));
@@ -70,7 +77,27 @@ namespace aPlayer2.Tests
 
                 App.Call("PlayTrack", App.Playlist.Items[0]);
                 Ui.WaitFor(() => App.Status.Contains("M4a Title") && !File.Exists(Earlier));
-                Assert.True(File.Exists(Path.Combine(Temp, "first.m4a-aPlayerOut.wav")));
+                Assert.True(Decoded(Temp, "first.m4a"));
+            });
+        }
+
+        [Fact]
+        public void TwoM4asOfOneNameInTwoFoldersAreEachDecoded()
+        {
+            Run("same", Temp =>
+            {
+                App.Fresh();
+                string First = M4a("same.m4a");
+                string Second = Path.Combine(Media.Folder("m4a/other"), "same.m4a");
+                File.Copy(First, Second, true);
+                Add(First);
+                Add(Second);
+                List<string> Decoded = new List<string>();
+                FmodSystem.Status += (Message, Percent) => { if (Percent == -1) lock (Decoded) Decoded.Add(Message); };
+
+                // The first is decoded to play, and the second ahead of its turn.
+                App.Call("PlayTrack", App.Playlist.Items[0]);
+                Ui.WaitFor(() => { lock (Decoded) return Decoded.Contains("Buffering"); });
             });
         }
 
@@ -85,7 +112,7 @@ namespace aPlayer2.Tests
 
                 App.Call("PlayTrack", App.Playlist.Items[0]);
                 // The cleanup after the first's queueing finds the second's decode the newest.
-                Ui.WaitFor(() => App.Status.Contains("M4a Title") && File.Exists(Path.Combine(Temp, "two.m4a-aPlayerOut.wav")) && !File.Exists(Path.Combine(Temp, "one.m4a-aPlayerOut.wav")));
+                Ui.WaitFor(() => App.Status.Contains("M4a Title") && Decoded(Temp, "two.m4a") && !Decoded(Temp, "one.m4a"));
                 FmodVisualization Visualization = App.Get<FmodVisualization>("fmodVisualization");
                 App.Call(Visualization, "UpdateWaveData");
                 Assert.Contains(App.Field<float[][]>(Visualization, "wave_data")[0], Sample => Sample != 0);

@@ -166,6 +166,24 @@ namespace aPlayer2.Tests
             });
         }
 
+        [Fact]
+        public void WithCrossfadeATrackPlayedAfterTheLastOneEndedShowsAndIsFollowed()
+        {
+            Ui.Run(() =>
+            {
+                PlayList Playlist = Tracks(1.5, 3, 4);
+                App.Click("crossfadeToolStripMenuItem");
+                Press("buttonPlay");
+                WaitPlaying(0);
+
+                // Shorter than the two seconds of a fade, the first track ends with nothing after it.
+                Ui.WaitFor(() => !FmodSystem.IsPlaying);
+                App.Call("PlayTrack", Playlist.Items[1]);
+                WaitPlaying(1);
+                WaitPlaying(2);
+            });
+        }
+
         private static bool Playing(int Index)
         {
             FMOD.Channel Channel = new FMOD.Channel();

@@ -81,6 +81,7 @@ namespace aPlayer2
         private static Dictionary<int, DSP> EqualizerBands;
 
         private static System.Timers.Timer FadeTimer;
+        private static readonly object FadeLock = new object();
 
         private static RESULT Result;
 
@@ -174,9 +175,9 @@ namespace aPlayer2
         }
         private static void DecodeTrack(ref string FileName, bool Buffering)
         {
-            // The temp file name is built only from the input's file name, so two tracks with the
-            // same name in different folders share one cached WAV.
-            LastDecode = Environment.GetEnvironmentVariable("Temp") + "\\" + (new FileInfo(FileName).Name) + "-aPlayerOut.wav";
+            // The temp file name is built from the input's file name and a hash of its full path,
+            // so two tracks with the same name in different folders get a WAV each.
+            LastDecode = Environment.GetEnvironmentVariable("Temp") + "\\" + (new FileInfo(FileName).Name) + "-" + FileName.GetHashCode().ToString("X8") + "-aPlayerOut.wav";
             // An existing WAV is reused as is, which skips decoding for a track that was queued
             // before.
             if (!File.Exists(LastDecode))
@@ -206,8 +207,9 @@ namespace aPlayer2
             }
 
             // A decoded WAV may still be incomplete while the decoder writes it, so opening is
-            // retried every second until FMOD stops reporting a bad file.
-            while (Fmod.createSound(FileName, (MODE.SOFTWARE | MODE.CREATESTREAM), ref Stream) == RESULT.ERR_FILE_BAD)
+            // retried every second while FMOD reports a bad file, for at most ten seconds: a file
+            // that is bad for good then fails to play like any file FMOD can't open.
+            for (int Tries = 0; Fmod.createSound(FileName, (MODE.SOFTWARE | MODE.CREATESTREAM), ref Stream) == RESULT.ERR_FILE_BAD && Tries < 10; Tries++)
             {
                 System.Threading.Thread.Sleep(1000);
             }
@@ -268,12 +270,14 @@ namespace aPlayer2
             // If we are already playing, apply immediately, otherwise wait until a track is loaded.
             if (IsPlaying) { GetChannel().addDSP(Band, ref Connection); }
 
-            // Band IDs are the count at insertion time, so after FreeEqualizerBand removes a key,
-            // the next Add can reuse an existing key and throw.
+            // A band's ID is the count at insertion time, or the next free one after it once
+            // FreeEqualizerBand has removed a key.
             if (EqualizerBands == null) { EqualizerBands = new Dictionary<int, DSP>(); }
-            EqualizerBands.Add(EqualizerBands.Count, Band);
+            int ID = EqualizerBands.Count;
+            while (EqualizerBands.ContainsKey(ID)) { ID++; }
+            EqualizerBands.Add(ID, Band);
 
-            return EqualizerBands.Count - 1;
+            return ID;
         }
 
         private static void DoneLoad()
@@ -423,8 +427,8 @@ namespace aPlayer2
         /// <param name="Enabled">A Bool indicating whether to enable filtering.</param>
         public static void EnableFilters(bool Enabled)
         {
-            // Filters are created only on the first enable; a disable before any enable reaches
-            // setBypass on null DSPs.
+            // Filters are created only on the first enable; a disable before any enable has none
+            // to bypass.
             if ((Enabled) && (HighPass == null))
             {
                 HighPass = new DSP();
@@ -445,8 +449,8 @@ namespace aPlayer2
                 }
             }
 
-            HighPass.setBypass(!Enabled);
-            LowPass.setBypass(!Enabled);
+            HighPass?.setBypass(!Enabled);
+            LowPass?.setBypass(!Enabled);
 
             FiltersEnabled = Enabled;
             Properties.Settings.Default.FiltersEnabled = Enabled;
@@ -468,7 +472,7 @@ namespace aPlayer2
                 if (IsPlaying) { GetChannel().addDSP(Normalize, ref Connection); }
             }
 
-            Normalize.setBypass(!Enabled);
+            Normalize?.setBypass(!Enabled);
 
             NormalizeEnabled = Enabled;
             Properties.Settings.Default.NormalizeEnabled = Enabled;
@@ -497,7 +501,7 @@ namespace aPlayer2
                 if (IsPlaying) { GetChannel().addDSP(Reverb, ref Connection); }
             }
 
-            Reverb.setBypass(!Enabled);
+            Reverb?.setBypass(!Enabled);
 
             ReverbEnabled = Enabled;
             Properties.Settings.Default.ReverbEnabled = Enabled;
@@ -536,13 +540,17 @@ namespace aPlayer2
                 MixingChannel.setVolume(_Volume);
 
                 // The swap happens once: the old channel is freed, the mix channel becomes the
-                // playing one, and DoneLoad registers the end or sync-point callback on it.
-                if (ChannelMix != ChannelPlaying)
+                // playing one, and DoneLoad registers the end or sync-point callback on it. Ticks
+                // that overlap near the end take the swap in turn, so only the first makes it.
+                lock (FadeLock)
                 {
-                    FreeChannel(ref ChannelPlaying);
-                    ChannelPlaying = ChannelMix;
-                    FadeTimer.Stop();
-                    DoneLoad();
+                    if (ChannelMix != ChannelPlaying)
+                    {
+                        FreeChannel(ref ChannelPlaying);
+                        ChannelPlaying = ChannelMix;
+                        FadeTimer.Stop();
+                        DoneLoad();
+                    }
                 }
             }
             FmodCheck();
@@ -944,6 +952,7 @@ namespace aPlayer2
                     }
 
                     ToPlay.getIndex(ref ChannelPlaying);
+                    DoneLoad();
                 }
             }
 
