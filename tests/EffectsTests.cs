@@ -175,6 +175,8 @@ namespace aPlayer2.Tests
                 PlaybackTests.WaitPlaying(0);
 
                 FmodVisualization Visualization = App.Get<FmodVisualization>("fmodVisualization");
+                // Made while nothing played, the peak marks still follow the levels.
+                Assert.DoesNotContain(App.Field<float[]>(Visualization, "spectrum_max"), float.IsNaN);
                 Func<FmodVisualization.VisualizationTypes> Click = () =>
                 {
                     App.Call(Visualization, "OnMouseUp", new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0));

@@ -228,7 +228,9 @@ namespace aPlayer2
 
             for (int i = 0; i < SPECTRUM_SIZE; i++)
             {
-                spectrum_data[i] /= spectrum_normal;
+                // Until a level above silence has been seen there is nothing to scale by, and the
+                // zero levels stay zero.
+                if (spectrum_normal > 0) spectrum_data[i] /= spectrum_normal;
                 // Peak markers fall 0.01 per update, from 1 to 0 in 100 updates, about 10 seconds
                 // at the timer rate.
                 spectrum_max[i] = Math.Max(spectrum_max[i] - 0.01f, spectrum_data[i]);
@@ -375,6 +377,7 @@ namespace aPlayer2
                 }
             }
             e.Graphics.DrawImageUnscaled(b, new Point(0, 0));
+            b.Dispose();
 
         }
         private void FmodSpectrum_Paint(object sender, PaintEventArgs e)
@@ -411,6 +414,8 @@ namespace aPlayer2
                 curBand++;
                 curX += band_width;
             }
+            brush.Dispose();
+            rolloff.Dispose();
         }
 
         private void FmodScope_Paint(object sender, PaintEventArgs e)
