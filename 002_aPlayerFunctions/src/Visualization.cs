@@ -37,6 +37,7 @@ namespace aPlayerFunctions
 	
 		private Brush Brush;		
 		private Pen Pen;
+		private System.Windows.Forms.Timer Timer;
 		
 		System.ComponentModel.Container components = null;
 		
@@ -72,13 +73,22 @@ namespace aPlayerFunctions
 			{
 				if (components != null)
 					components.Dispose ();
+				// The refresh timer and the brush and pen of the last draw mode end with the control.
+				if (Timer != null)
+					Timer.Dispose ();
+				if (Brush != null)
+					Brush.Dispose ();
+				if (Pen != null)
+					Pen.Dispose ();
 			}
 			base.Dispose (Disposing);
 		}
 	
 		protected void Start ()
 		{
-			System.Windows.Forms.Timer Timer = null;
+			// A second Start replaces the timer of the first.
+			if (Timer != null)
+				Timer.Dispose ();
 			Timer = new System.Windows.Forms.Timer ();
 			Timer.Interval = 100;
 			Timer.Tick += new EventHandler (this.RefreshVisualization);
@@ -268,6 +278,11 @@ namespace aPlayerFunctions
 
 		private void SetDrawMode ()
 		{
+			// The brush and pen of the previous mode are released before the new mode makes its own.
+			if (Brush != null)
+				Brush.Dispose ();
+			if (Pen != null)
+				Pen.Dispose ();
 			switch (VisualizationType)
 			{
 				case VisualizationTypes.SPECTRUM:

@@ -290,8 +290,8 @@ namespace aPlayer2
         {
             int width = pictureBox1.Width;
             int height = pictureBox1.Height;
-            Pen pen = new Pen(new SolidBrush(Color.Black));
-            Pen pen2 = new Pen(new SolidBrush(Color.LightGray));
+            Pen pen = new Pen(Color.Black);
+            Pen pen2 = new Pen(Color.LightGray);
             for (int i = 10; i <= width; i += 10)
             {
                 g.Graphics.DrawLine(pen2, new Point(i, 0), new Point(i, height));
@@ -318,6 +318,8 @@ namespace aPlayer2
             Point[] points = new Point[] { point, point2, point3, point4, point5 };
 
             g.Graphics.DrawCurve(pen, points);
+            pen.Dispose();
+            pen2.Dispose();
         }
         private void trackBar1_Scroll(object sender, EventArgs e)
         {

@@ -66,9 +66,14 @@ namespace aPlayer2
 			StringFormat sf = new StringFormat();
 			sf.Alignment = StringAlignment.Center;
 			sf.LineAlignment = StringAlignment.Center;
+			SolidBrush BackBrush = new SolidBrush(this.SelectedColor);
+			SolidBrush TextBrush = new SolidBrush(Color.Black);
 			
-			e.Graphics.FillRectangle(new SolidBrush(this.SelectedColor), this.ClientRectangle);
-			e.Graphics.DrawString("Double click to change\nRight click to reset", this.Font, new SolidBrush(Color.Black), new RectangleF(0, 0, this.ColorBox.Width, this.ColorBox.Height), sf);
+			e.Graphics.FillRectangle(BackBrush, this.ClientRectangle);
+			e.Graphics.DrawString("Double click to change\nRight click to reset", this.Font, TextBrush, new RectangleF(0, 0, this.ColorBox.Width, this.ColorBox.Height), sf);
+			BackBrush.Dispose();
+			TextBrush.Dispose();
+			sf.Dispose();
 		}
 		
 		private void comboColor_SelectedIndexChanged(System.Object sender, System.EventArgs e)
