@@ -294,7 +294,7 @@ namespace aPlayer2.Tests
                 string Shrink = Media.Folder("browse-shrink");
                 foreach (string Name in new[] { "a", "b", "c" })
                 {
-                    Media.Folder("browse-shrink/" + Name + "/inner");
+                    Media.Folder("browse-shrink/" + Name);
                 }
                 App.Click("fileBrowserToolStripMenuItem");
                 Properties.Settings.Default.BrowserPath = Shrink;
@@ -310,12 +310,11 @@ namespace aPlayer2.Tests
                 Assert.Equal(Shrink, Browser.currentDirectory.FullName);
                 Assert.Equal(Last, Browser.SelectedItems[0].Text);
 
-                // A folder deleted while shown leads up to the nearest folder still there.
-                DoubleClick(Last);
-                DoubleClick("inner");
+                // A folder deleted while shown leads back to the nearest folder still there.
                 Directory.Delete(Path.Combine(Shrink, Last), true);
-                DoubleClick("..");
+                DoubleClick(Last);
                 Assert.Equal(Shrink, Browser.currentDirectory.FullName);
+                Assert.Equal(new[] { ".." }, Browser.Items.Cast<ListViewItem>().Select(Item => Item.Text));
             });
         }
 

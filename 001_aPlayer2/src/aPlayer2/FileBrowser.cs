@@ -175,9 +175,9 @@ namespace aPlayer2 {
 
                     browserViews.Add(currentDirectory.FullName, currentView);
 
-                    // GetDirectories treats the name as a search pattern. The first match is
-                    // entered, and its full path is saved.
-                    currentDirectory = currentDirectory.GetDirectories(srcFolder)[0];
+                    // The named folder is entered and its full path saved. A folder gone since it was
+                    // listed fails to list, which leads back up.
+                    currentDirectory = new DirectoryInfo(Path.Combine(currentDirectory.FullName, srcFolder));
                     aPlayer2.Properties.Settings.Default.BrowserPath = currentDirectory.FullName;
                 }
             }
