@@ -171,14 +171,20 @@ namespace aPlayer2.Tests
         {
             Ui.Run(() =>
             {
-                PlayList Playlist = Tracks(1.5, 3, 4);
+                PlayList Playlist = Tracks(4);
                 App.Click("crossfadeToolStripMenuItem");
                 Press("buttonPlay");
                 WaitPlaying(0);
 
-                // Shorter than the two seconds of a fade, the first track ends with nothing after it.
+                // Cleared while its track plays, the playlist has nothing to follow it, and the track ends.
+                Playlist.Clear();
                 Ui.WaitFor(() => !FmodSystem.IsPlaying);
-                App.Call("PlayTrack", Playlist.Items[1]);
+                string Folder = Media.Folder("playback");
+                for (int i = 1; i <= 2; i++)
+                {
+                    Playlist.AddFromPath(Media.Wav(Folder, "track" + i + ".wav", 1.5 + i, "Artist", "Album " + i, "Title " + i));
+                }
+                App.Call("PlayTrack", Playlist.Items[0]);
                 WaitPlaying(1);
                 WaitPlaying(2);
             });

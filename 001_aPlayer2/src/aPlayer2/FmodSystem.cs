@@ -128,8 +128,9 @@ namespace aPlayer2
         {
             set
             {
-                // The getter derives mute from the volume being zero, so setting it toggles rather
-                // than assigns: the value passed in is ignored.
+                // The getter derives mute from the volume being zero, so setting the state it
+                // already has changes nothing; otherwise the state is toggled.
+                if (value == Mute) { return; }
                 if (Mute)
                 {
                     Volume = __Volume;
@@ -229,8 +230,8 @@ namespace aPlayer2
 
                 Stream.getLength(ref Length, TIMEUNIT.MS);
                 // The sync point sits 2000 ms before the end, so the crossfade callback fires with
-                // two seconds left; on a track shorter than that the offset is negative.
-                Stream.addSyncPoint((int)Length - 2000, TIMEUNIT.MS, "FadeOut", ref SyncPoint);
+                // two seconds left; on a track shorter than that it sits at the start.
+                Stream.addSyncPoint(Math.Max((int)Length - 2000, 0), TIMEUNIT.MS, "FadeOut", ref SyncPoint);
             }
 
             // The sound starts paused on any free channel, so queueing never makes it audible;
@@ -313,7 +314,7 @@ namespace aPlayer2
                     uint Length = 0;
                     IntPtr SyncPoint = new IntPtr();
                     Playing.getLength(ref Length, TIMEUNIT.MS);
-                    Playing.addSyncPoint((int)Length - 2000, TIMEUNIT.MS, "FadeOut", ref SyncPoint);
+                    Playing.addSyncPoint(Math.Max((int)Length - 2000, 0), TIMEUNIT.MS, "FadeOut", ref SyncPoint);
 
                     // The end callback is cleared so EndOfTrack is not raised twice, once at the
                     // sync point and again at the end.
@@ -334,6 +335,7 @@ namespace aPlayer2
                     ChannelPlaying = ChannelMix;
                     DoneLoad();
                 }
+                FadeTimer.Dispose();
                 FadeTimer = null;
 
                 if (IsPlaying)
@@ -548,7 +550,9 @@ namespace aPlayer2
                     {
                         FreeChannel(ref ChannelPlaying);
                         ChannelPlaying = ChannelMix;
-                        FadeTimer.Stop();
+                        // The ticking timer stops itself: FadeTimer may have been dropped or
+                        // replaced by EnableCrossfade meanwhile.
+                        ((System.Timers.Timer)sender).Stop();
                         DoneLoad();
                     }
                 }
