@@ -303,6 +303,7 @@ namespace aPlayer2
 		private void CreatePlaylist_RunWorkerCompleted(object sender, System.ComponentModel.RunWorkerCompletedEventArgs e)
 		{
 			Status.Invoke("Creating playlist", -1);
+			BeginUpdate();
 			frmMain.AutoSizeColumns(this);
 			if (Shuffle) {
 				ShufflePlaylist();
@@ -908,12 +909,12 @@ namespace aPlayer2
 			}
 		}		
 		
-		new public void Dispose()
+		protected override void Dispose(bool disposing)
 		{
 			FmodSystem.StoppedTrack -= FmodSystem_StoppedTrack;
 			FmodSystem.PausedTrack -= FmodSystem_PausedTrack;
 			FmodSystem.LoadedTrack -= FmodSystem_LoadedTrack;
-			base.Dispose(true);
+			base.Dispose(disposing);
 		}		
 		
 		public virtual string Filter {
