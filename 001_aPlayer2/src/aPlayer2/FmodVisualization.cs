@@ -60,7 +60,9 @@ namespace aPlayer2
             this.Paint += new PaintEventHandler(FmodVisualization_Paint);
             this.SizeChanged += new EventHandler(FmodVisualization_SizeChanged);
 
-            System.Windows.Forms.Timer DisplayTimer = new System.Windows.Forms.Timer();
+            // The timer goes in components, so Dispose ends it with the control.
+            components = new System.ComponentModel.Container();
+            System.Windows.Forms.Timer DisplayTimer = new System.Windows.Forms.Timer(components);
             // The setter assigns Paint_Visualization, which the Paint handler calls without a
             // check.
             VisualizationType = (VisualizationTypes)Properties.Settings.Default.Visualization;
@@ -436,7 +438,7 @@ namespace aPlayer2
                     e.Graphics.FillRectangle(white_brush, new RectangleF(X, y, 1, 1));
                 }
             }
-
+            white_brush.Dispose();
 
         }
         private void FmodNothing_Paint(object sender, PaintEventArgs e)

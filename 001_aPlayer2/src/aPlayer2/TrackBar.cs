@@ -118,14 +118,27 @@ namespace aPlayer2
 			this.InScroll = false;
 		}
 		
+		protected override void OnMouseLeave(EventArgs e)
+		{
+			base.OnMouseLeave(e);
+			// Disposing the tooltip hides it, and Tip_Disposed clears the field for the next hover.
+			if (Tip != null) {
+				Tip.Dispose();
+			}
+		}
+		
 		protected override void OnPaint(PaintEventArgs e)
 		{
 			//Draw the Position
-			e.Graphics.FillRectangle(GetBrush(), GetProgressRect());
+			using (Brush Brush = GetBrush()) {
+				e.Graphics.FillRectangle(Brush, GetProgressRect());
+			}
 			//Draw the Progress Bar line (Should be same color as the border)
-			e.Graphics.DrawLines(new Pen(this.ForeColor), GetLine());
-			//Draw the Square Border around the ProgressBar
-			e.Graphics.DrawRectangle(new Pen(this.ForeColor), new Rectangle(0, 0, this.Width - 1, this.Height - 1));
+			using (Pen Pen = new Pen(this.ForeColor)) {
+				e.Graphics.DrawLines(Pen, GetLine());
+				//Draw the Square Border around the ProgressBar
+				e.Graphics.DrawRectangle(Pen, new Rectangle(0, 0, this.Width - 1, this.Height - 1));
+			}
 		}
 		
 		private void ScrollTimer_TickHorizontal(object sender, System.EventArgs e)
