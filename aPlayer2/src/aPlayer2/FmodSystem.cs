@@ -89,7 +89,7 @@ namespace aPlayer2
         /// Keeps track of our preferred volume level, the Volume property for FmodSystem always displays 0 when muted.
         /// </summary>
         private static float _Volume = Properties.Settings.Default.Volume;
-        private static float __Volume = 0;
+        private static float VolumeBeforeMute = 0;
 
         public static string LastDecode = String.Empty;
 
@@ -133,13 +133,13 @@ namespace aPlayer2
                 if (value == Mute) { return; }
                 if (Mute)
                 {
-                    Volume = __Volume;
+                    Volume = VolumeBeforeMute;
                 }
                 else
                 {
-                    // __Volume holds the level to restore on unmute; muting at zero volume saves
-                    // zero and unmuting stays silent.
-                    __Volume = Volume;
+                    // VolumeBeforeMute holds the level to restore on unmute; muting at zero volume
+                    // saves zero and unmuting stays silent.
+                    VolumeBeforeMute = Volume;
                     Volume = 0;
                 }
 
@@ -150,7 +150,7 @@ namespace aPlayer2
             get { return (Volume == 0); }
         }
 
-        public static void ApplyReberbPreset(REVERB_PROPERTIES Preset)
+        public static void ApplyReverbPreset(REVERB_PROPERTIES Preset)
         {
             FmodSystem.Reverb.setParameter((int)FMOD_DSP_SFXREVERB.ROOM, Preset.Room);
             FmodSystem.Reverb.setParameter((int)FMOD_DSP_SFXREVERB.ROOMHF, Preset.RoomHF);
@@ -318,9 +318,9 @@ namespace aPlayer2
 
                     // The end callback is cleared so EndOfTrack is not raised twice, once at the
                     // sync point and again at the end.
-                    Channel getChannel = GetChannel();
-                    getChannel.setCallback(CHANNEL_CALLBACKTYPE.SYNCPOINT, CallBack, 0);
-                    getChannel.setCallback(CHANNEL_CALLBACKTYPE.END, null, 0);
+                    Channel PlayingChannel = GetChannel();
+                    PlayingChannel.setCallback(CHANNEL_CALLBACKTYPE.SYNCPOINT, CallBack, 0);
+                    PlayingChannel.setCallback(CHANNEL_CALLBACKTYPE.END, null, 0);
                 }
             }
             else
@@ -340,9 +340,9 @@ namespace aPlayer2
 
                 if (IsPlaying)
                 {
-                    Channel getChannel = GetChannel();
-                    getChannel.setCallback(CHANNEL_CALLBACKTYPE.SYNCPOINT, null, 0);
-                    getChannel.setCallback(CHANNEL_CALLBACKTYPE.END, CallBack, 0);
+                    Channel PlayingChannel = GetChannel();
+                    PlayingChannel.setCallback(CHANNEL_CALLBACKTYPE.SYNCPOINT, null, 0);
+                    PlayingChannel.setCallback(CHANNEL_CALLBACKTYPE.END, CallBack, 0);
                 }
             }
 
@@ -497,7 +497,7 @@ namespace aPlayer2
                 // parameters are kept.
                 if (Properties.Settings.Default.Reverb > -1)
                 {
-                    ApplyReberbPreset(GetReverbPreset(Properties.Settings.Default.Reverb));
+                    ApplyReverbPreset(GetReverbPreset(Properties.Settings.Default.Reverb));
                 }
 
                 if (IsPlaying) { GetChannel().addDSP(Reverb, ref Connection); }
@@ -722,7 +722,7 @@ namespace aPlayer2
         }
 
         /// <summary>
-        /// Get the bandwith for the equalizer band.
+        /// Get the bandwidth for the equalizer band.
         /// </summary>
         /// <param name="Band">The index of the equalizer band.</param>
         /// <param name="Param">Takes FMOD_DSP_PARAMEQ.BANDWIDTH or FMOD_DSP_PARAMEQ.GAIN.</param>

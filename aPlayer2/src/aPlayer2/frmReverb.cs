@@ -34,10 +34,10 @@ namespace aPlayer2
 
         private void listPresets_SelectedIndexChanged(object sender, EventArgs e)
         {
-            // ApplyReberbPreset fails until the reverb is created; GetReverbPreset saves the ID.
+            // ApplyReverbPreset fails until the reverb is created; GetReverbPreset saves the ID.
             if (this.checkEnabled.Checked && this.listPresets.SelectedIndex > -1)
             {
-                FmodSystem.ApplyReberbPreset(FmodSystem.GetReverbPreset(this.listPresets.SelectedIndex));
+                FmodSystem.ApplyReverbPreset(FmodSystem.GetReverbPreset(this.listPresets.SelectedIndex));
             }
         }
 
