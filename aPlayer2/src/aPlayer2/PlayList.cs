@@ -102,7 +102,7 @@ namespace aPlayer2
 		public PlayList(string Name)
 		{
 			SetExStyles();
-			Columns.AddRange(NewPlaylistColunms());
+			Columns.AddRange(NewPlaylistColumns());
 			Dock = DockStyle.Fill;
 			FullRowSelect = true;
 			HeaderStyle = ColumnHeaderStyle.Nonclickable;
@@ -274,7 +274,7 @@ namespace aPlayer2
 			
 			List<PlayListItem> NewItems = new List<PlayListItem>();
 
-			for (int i = 0, loopTo = FileUtil.FileList.Count; i < loopTo; i++) {
+			for (int i = 0, FileCount = FileUtil.FileList.Count; i < FileCount; i++) {
 				string fileName = FileUtil.FileList[i];
 				if (FileBrowser.Supported(fileName)) {
 					var item = new PlayListItem(TrackInfo(fileName), fileName);
@@ -284,7 +284,7 @@ namespace aPlayer2
 				
 				// The percentage is taken before the item counts as done. With 4 files it reports
 				// 0, 25, 50 and 75, never 100. The completed handler then sends -1.
-				double percentage = (double)i / (double)loopTo * 100;
+				double percentage = (double)i / FileCount * 100;
 				worker.ReportProgress((int)percentage);
 			}
 
@@ -411,7 +411,7 @@ namespace aPlayer2
 				// Several artist rows for one album are shown as "Various Artists". No rows means
 				// the album name alone.
 				if (Rs.RecordCount > 1) {
-					return "Various Artists" + " - " + Album;
+					return "Various Artists - " + Album;
 				} else {
 					return Rs.FieldValue(0) + " - " + Album;
 				}
@@ -443,10 +443,9 @@ namespace aPlayer2
 		public virtual PlayListItem GetRandomTrack()
 		{
 			if (Items.Count > 0) {
-				var id = Items[new Random().Next(Items.Count)];
-				var newItem = (PlayListItem)id;
-				CurrentTrack = newItem;
-				return newItem;
+				var Item = (PlayListItem)Items[new Random().Next(Items.Count)];
+				CurrentTrack = Item;
+				return Item;
 			}
 			return null;
 		}
@@ -664,7 +663,7 @@ namespace aPlayer2
 			DoneDragDrop();
 		}
 		
-		private ColumnHeader[] NewPlaylistColunms()
+		private ColumnHeader[] NewPlaylistColumns()
 		{
 			ColumnHeader colHeader1 = new ColumnHeader();
 			ColumnHeader colHeader2 = new ColumnHeader();
@@ -843,7 +842,7 @@ namespace aPlayer2
 			var NotShuffled = Items.FindAll(ItemNotShuffled).ToArray();
 	
 			// Set the shuffle index of those items
-			for (int i = 0, loopTo = NotShuffled.Length; i < loopTo; i++) {
+			for (int i = 0; i < NotShuffled.Length; i++) {
 				// Unshuffled items get the shuffle slots after the ones already taken, in list
 				// order. With 10 items, 7 of them unshuffled, the 7 get slots 3 to 9. The swap
 				// loop below then permutes only those slots among themselves, so earlier shuffle
@@ -884,7 +883,7 @@ namespace aPlayer2
 
 		public virtual PlayListItem CurrentTrack {
 			get {
-				if ((_CurrentTrack is null)) {
+				if (_CurrentTrack is null) {
 					return SelectedTrack();
 				}
 				return _CurrentTrack;
