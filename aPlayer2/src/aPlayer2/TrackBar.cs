@@ -81,8 +81,7 @@ namespace aPlayer2
 			// Maps Value to pixels: Value 30, Maximum 120 and Width 200 give 50. A Maximum of zero
 			// or less gives 0 instead of dividing by zero.
 			if (_Maximum > 0) {
-				double Calc = _Value;
-				_Position = (int)((Calc / (double)_Maximum) * this.Width);
+				_Position = (int)((double)_Value / _Maximum * this.Width);
 			} else {
 				_Position = 0;
 			}
@@ -104,10 +103,10 @@ namespace aPlayer2
 			Timer ScrollTimer = new Timer();
 			ScrollTimer.Interval = 1;
 			
-			if (((int)_Orientation) == (int)Orientation.Horizontal) {
+			if (_Orientation == Orientation.Horizontal) {
 				ScrollTimer.Tick += ScrollTimer_TickHorizontal;
 			} else {
-				ScrollTimer.Tick += ScrollTimer_TickVerical;
+				ScrollTimer.Tick += ScrollTimer_TickVertical;
 			}
 			ScrollTimer.Start();
 		}
@@ -144,7 +143,7 @@ namespace aPlayer2
 		private void ScrollTimer_TickHorizontal(object sender, System.EventArgs e)
 		{
 			if (InScroll) {
-				double Position = this.PointToClient(new Point(Cursor.Position.X, Cursor.Position.Y)).X;
+				double Position = this.PointToClient(Cursor.Position).X;
 				// This is the inverse of HorizontalPosition: cursor X 50 of Width 200 with Maximum
 				// 120 gives Value 30.
 				int Value = (int)((Position / this.Width) * _Maximum);
@@ -158,10 +157,10 @@ namespace aPlayer2
 			}
 		}
 		
-		private void ScrollTimer_TickVerical(object sender, System.EventArgs e)
+		private void ScrollTimer_TickVertical(object sender, System.EventArgs e)
 		{
 			if (InScroll) {
-				Point P = this.PointToClient(new Point(Cursor.Position.X, Cursor.Position.Y));
+				Point P = this.PointToClient(Cursor.Position);
 				// Measured from the bottom because vertical progress grows upward: Height 100 and
 				// cursor Y 25 give 75.
 				double Position = this.Height - P.Y;
@@ -207,8 +206,7 @@ namespace aPlayer2
 		private void VerticalPosition()
 		{
 			if (_Maximum > 0) {
-				double Calc = _Value;
-				_Position = (int)((Calc / (double)_Maximum) * this.Height);
+				_Position = (int)((double)_Value / _Maximum * this.Height);
 			} else {
 				_Position = 0;
 			}
@@ -256,7 +254,7 @@ namespace aPlayer2
 			get { return _Orientation; }
 			set {
 				_Orientation = value;
-				if (((int)_Orientation) == (int)Orientation.Horizontal) {
+				if (_Orientation == Orientation.Horizontal) {
 					GetProgressRect = HorizontalRect;
 					GetProgressPosition = HorizontalPosition;
 					GetLine = HorizontalLine;
