@@ -14,15 +14,16 @@ namespace aPlayer2
         int BottomIndex;
         List<PlayListItem> Cache;
         int TopIndex;
-        Action<PlayListItem> bg;
+        Action<PlayListItem> PlayTrackHandlers;
 
         /// <summary>
-        /// Subscribers are stored in bg, which is invoked when a row is double-clicked.
+        /// Subscribers are stored in PlayTrackHandlers, which is invoked when a row is
+        /// double-clicked.
         /// </summary>
         public override event Action<PlayListItem> PlayTrack
         {
-            add { bg += value; }
-            remove { bg -= value; }
+            add { PlayTrackHandlers += value; }
+            remove { PlayTrackHandlers -= value; }
         }
 
         public CollectionView()
@@ -88,27 +89,27 @@ namespace aPlayer2
             if (AllItems.Length <= 0)
                 return null;
 
-            int s;
+            int row;
             // With no filter the pick ranges over the whole library, otherwise over the filtered
             // rows only.
             if (_Filter.Equals(string.Empty))
-                s = new Random().Next(AllItems.Length);
+                row = new Random().Next(AllItems.Length);
             else
-                s = new Random().Next(Cache.Count);
+                row = new Random().Next(Cache.Count);
 
-            // Rows are built lazily, so the cache may stop short of s. It is filled up to s plus
-            // the current window size, or to the last row. Example: window 10..40 gives difference
-            // 30, so s = 500 requests 470..530 and rows up to 530 are built.
-            if (s >= Cache.Count)
+            // Rows are built lazily, so the cache may stop short of row. It is filled up to row
+            // plus the current window size, or to the last row. Example: window 10..40 gives
+            // difference 30, so row = 500 requests 470..530 and rows up to 530 are built.
+            if (row >= Cache.Count)
             {
                 int difference = BottomIndex - TopIndex;
-                listPlaylist_CacheVirtualItems(this, new CacheVirtualItemsEventArgs(s - difference, Math.Min(s + difference, AllItems.Length - 1)));
+                listPlaylist_CacheVirtualItems(this, new CacheVirtualItemsEventArgs(row - difference, Math.Min(row + difference, AllItems.Length - 1)));
             }
 
-            PlayListItem track = Cache[s];
+            PlayListItem track = Cache[row];
 
             CurrentTrack = track;
-            EnsureVisible(s);
+            EnsureVisible(row);
             return track;
         }
 
@@ -144,7 +145,7 @@ namespace aPlayer2
             {
                 FmodSystem.FreeChannels();
                 CurrentTrack = Cache[SelectedIndices[0]];
-                bg.Invoke(CurrentTrack);
+                PlayTrackHandlers.Invoke(CurrentTrack);
             }
         }
 
