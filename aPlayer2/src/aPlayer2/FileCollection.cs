@@ -32,9 +32,11 @@ namespace aPlayer2
             public string NodeType;
             public int NodeID;
             public CollectionNode(string NodeType, int NodeID, string NodeText)
-:base(NodeText){
- this.NodeType = NodeType;
- this.NodeID = NodeID;}
+                : base(NodeText)
+            {
+                this.NodeType = NodeType;
+                this.NodeID = NodeID;
+            }
         }
 
         public struct CollectionTrack
@@ -54,7 +56,7 @@ namespace aPlayer2
 
             Add_To_Collection.WorkerReportsProgress = true;
             Add_To_Collection.WorkerSupportsCancellation = true;
-            Add_To_Collection.DoWork += _AddFromPath_;
+            Add_To_Collection.DoWork += Add_To_Collection_DoWork;
             Add_To_Collection.RunWorkerCompleted += AddToCollection_RunWorkerCompleted;
 
             Load_Collection.WorkerSupportsCancellation = true;
@@ -179,7 +181,7 @@ namespace aPlayer2
             this.treeCollection.Nodes[0].Expand();
         }
 
-        private void _AddFromPath_(object sender, DoWorkEventArgs e)
+        private void Add_To_Collection_DoWork(object sender, DoWorkEventArgs e)
         {
             string source = (string)e.Argument;
 
@@ -279,7 +281,7 @@ namespace aPlayer2
 
                     ++completed;
                     // Example: 37 of 200 files done gives 18.5, reported as 18.
-                    double current = (double)(((double)completed / (double)total) * 100);
+                    double current = (double)completed / total * 100;
                     Add_To_Collection.ReportProgress((int)current, strFile);
                 }
             }
@@ -348,17 +350,17 @@ namespace aPlayer2
             LoadCollection();
         }
 
-        public void AddToPlaylist(PlayList pl, TreeNode Node)
+        public void AddToPlaylist(PlayList Playlist, TreeNode Node)
         {
-            AddToPlaylist(pl, (CollectionNode)Node);
+            AddToPlaylist(Playlist, (CollectionNode)Node);
         }
 
-        public void AddToPlaylist(PlayList pl, CollectionNode Node)
+        public void AddToPlaylist(PlayList Playlist, CollectionNode Node)
         {
             // An empty NodeType is the "All Music" root, which adds every file; other nodes build
             // criteria from the current selection, not from Node.
-            if (Node.NodeType == string.Empty) pl.AddTracksFromList(Database.AllFiles());
-            else pl.AddTracksFromList(GetTracksFromCriteria(GetCriteria()));
+            if (Node.NodeType == string.Empty) Playlist.AddTracksFromList(Database.AllFiles());
+            else Playlist.AddTracksFromList(GetTracksFromCriteria(GetCriteria()));
         }
 
         public void AddTrack(int ArtistID, int AlbumID, string Title, string Track, int Genre, int Length, string Path, int FolderID)
@@ -386,7 +388,7 @@ namespace aPlayer2
 
         private void CheckForDeadFiles_DoWork(object sender, DoWorkEventArgs e)
         {
-            BackgroundWorker Call = (BackgroundWorker)sender;
+            BackgroundWorker Worker = (BackgroundWorker)sender;
 
             int i = 0;
             int cFiles = Database.Files.Count;
@@ -399,8 +401,8 @@ namespace aPlayer2
 
                 // The percentage is taken before i is incremented, so the last report is below
                 // 100.
-                float percentDone = ((float)i / (float)cFiles) * 100.0F;
-                Call.ReportProgress((int)percentDone);
+                float percentDone = (float)i / cFiles * 100.0F;
+                Worker.ReportProgress((int)percentDone);
                 ++i;
             }
         }
@@ -437,14 +439,14 @@ namespace aPlayer2
         /// Any error while listing, such as a folder that cannot be read, counts as "no tracks" and
         /// the folder is dropped.
         /// </summary>
-        private bool ContainsTracks(DirectoryInfo fol)
+        private bool ContainsTracks(DirectoryInfo Folder)
         {
             try
             {
-                foreach (FileInfo file in fol.GetFiles())
+                foreach (FileInfo file in Folder.GetFiles())
                     if (FileBrowser.Supported(file.Name))
                         return true;
-                foreach (DirectoryInfo dir in fol.GetDirectories())
+                foreach (DirectoryInfo dir in Folder.GetDirectories())
                     if (ContainsTracks(dir))
                         return true;
             }
@@ -551,10 +553,10 @@ namespace aPlayer2
             NewNodes = new List<CollectionNode>(Nodes.RecordCount);
             while (!Nodes.EOF)
             {
-                CollectionNode Node2 = new CollectionNode((string)Nodes.FieldValue(0), (int)Nodes.FieldValue(1), (string)Nodes.FieldValue(2));
+                CollectionNode ChildNode = new CollectionNode((string)Nodes.FieldValue(0), (int)Nodes.FieldValue(1), (string)Nodes.FieldValue(2));
                 // Track nodes are leaves, so they get no placeholder and show no expand arrow.
-                if (Node2.NodeType != "Track") Node2.Nodes.Add(string.Empty);
-                NewNodes.Add(Node2);
+                if (ChildNode.NodeType != "Track") ChildNode.Nodes.Add(string.Empty);
+                NewNodes.Add(ChildNode);
                 Nodes.MoveNext();
             }
             Node.Nodes.AddRange(NewNodes.ToArray());
@@ -579,10 +581,10 @@ namespace aPlayer2
 
         private void FirstRun_Click(object sender, EventArgs e)
         {
-            frmCollection fColl = new frmCollection();
-            fColl.ScanCollection += new frmCollection.StringArrayHandler(Paths_ScanCollection);
-            fColl.Visible = true;
-            fColl.BringToFront();
+            frmCollection CollectPathsWindow = new frmCollection();
+            CollectPathsWindow.ScanCollection += new frmCollection.StringArrayHandler(Paths_ScanCollection);
+            CollectPathsWindow.Visible = true;
+            CollectPathsWindow.BringToFront();
         }
 
         public int GetAlbumID(string AlbumName)
@@ -890,7 +892,7 @@ namespace aPlayer2
 
         private void ScanForNewFiles_DoWork(object sender, DoWorkEventArgs e)
         {
-            BackgroundWorker Call = (BackgroundWorker)sender;
+            BackgroundWorker Worker = (BackgroundWorker)sender;
 
             Dictionary<string, int> Artists = new Dictionary<string, int>();
             Dictionary<string, int> Albums = new Dictionary<string, int>();
@@ -933,7 +935,7 @@ namespace aPlayer2
                 }
 
                 int i = 0;
-                int l = Files.Length;
+                int FileCount = Files.Length;
                 foreach (string file in Files)
                 {
                     if (!Database.Files.ContainsKey(file) && this.FileSupported(file))
@@ -978,8 +980,8 @@ namespace aPlayer2
                         }
                     }
 
-                    float percentDone = ((float)i / (float)l) * 100.0F;
-                    Call.ReportProgress((int)percentDone);
+                    float percentDone = (float)i / FileCount * 100.0F;
+                    Worker.ReportProgress((int)percentDone);
                     ++i;
                 }
             }
