@@ -7,7 +7,7 @@ namespace aPlayer2
 {
     public class FmodVisualization : UserControl
     {
-        private Color[] Pallet = new Color[256];
+        private Color[] Palette = new Color[256];
         private int[][] Fire;
         
         private int SPECTRUM_BANDS = 512;
@@ -45,14 +45,13 @@ namespace aPlayer2
             // Must run before SpectrumBands below, whose UpdateSpectrumData writes spectrum_max.
             // SizeChanged is not attached yet, so this sizes Fire to the designer size.
             InitVariables();
-            // Create our pallet, using HSLColor
-            HSLColor hslColor = new HSLColor(ForeColor);
+            // Create our palette, using HSLColor
             for (int c = 0; c < 256; c++)
             {
                 // Hue and Luminosity use a 0..240 scale and clamp, so saturation is always full,
                 // luminosity is full from c = 120 on, and hue runs from 0 to 85. Index 0 is black;
                 // c = 60 gives hue 20 at half lightness.
-                Pallet[c] = (Color)new HSLColor(c / 3f, 255, Math.Min(255, c * 2));
+                Palette[c] = (Color)new HSLColor(c / 3f, 255, Math.Min(255, c * 2));
             }
 
             this.ForeColorChanged += new EventHandler(FmodVisualization_ForeColorChanged);
@@ -315,14 +314,14 @@ namespace aPlayer2
                 return;
             }
 
-            int WIDTH = Width, HEIGHT = Height; ;
+            int WIDTH = Width, HEIGHT = Height;
             Random rand = new Random();
             if (spectrum_beat > 0)
             {
                 for (int i = 0; i < WIDTH; i++)
                 {
                     // Seed heat is 20 per beat bin plus noise, capped at 255 so it can index
-                    // Pallet. Three bins give 60 to 159.
+                    // Palette. Three bins give 60 to 159.
                     Fire[i][HEIGHT - 1] = Math.Min((spectrum_beat * 20) + rand.Next(100), 255);
                 }
                 // Cleared only after a painted beat; the early return above lets the count keep
@@ -349,7 +348,7 @@ namespace aPlayer2
                         // Cells above 100 take the three cells below plus the one two rows down,
                         // times 32/129, a shade under their average, so heat cools as it rises.
                         // Four 255s give 32640/129 = 253, so values stay inside the 256-entry
-                        // Pallet.
+                        // Palette.
                         Fire[x][y] = (Fire[(x - 1 + WIDTH) % WIDTH][(y + 1) % HEIGHT]
                                  + Fire[x % WIDTH][(y + 1) % HEIGHT]
                                  + Fire[(x + 1) % WIDTH][(y + 1) % HEIGHT]
@@ -375,7 +374,7 @@ namespace aPlayer2
             {
                 for (int y = 0; y < HEIGHT; y++)
                 {
-                    b.SetPixel(x, y, Pallet[Fire[x][y]]);
+                    b.SetPixel(x, y, Palette[Fire[x][y]]);
                 }
             }
             e.Graphics.DrawImageUnscaled(b, new Point(0, 0));
@@ -390,7 +389,7 @@ namespace aPlayer2
             // Rounds up so bars cover the width: 253 pixels at 64 bands gives 4, and the last bar
             // is cut to 1 pixel. At 512 bands each bar is 1 pixel and only the first 253 are
             // drawn.
-            int band_width = (int)Math.Ceiling((double)Width / (double)SPECTRUM_BANDS);
+            int band_width = (int)Math.Ceiling((double)Width / SPECTRUM_BANDS);
             if (band_width == 0) band_width = 1;
 
             e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighSpeed;
@@ -425,7 +424,7 @@ namespace aPlayer2
 
             UpdateWaveData();
             e.Graphics.SmoothingMode = System.Drawing.Drawing2D.SmoothingMode.HighQuality;
-            System.Drawing.Brush white_brush = new SolidBrush(ForeColor);
+            System.Drawing.Brush brush = new SolidBrush(ForeColor);
 
             for (int c = 0; c < 2; c++)
             {
@@ -435,10 +434,10 @@ namespace aPlayer2
                     // positive samples sit lower. Both channels draw in the same colour.
                     float y = (float)(((wave_data[c][X] + 1) / 2) * Height - 1);
 
-                    e.Graphics.FillRectangle(white_brush, new RectangleF(X, y, 1, 1));
+                    e.Graphics.FillRectangle(brush, new RectangleF(X, y, 1, 1));
                 }
             }
-            white_brush.Dispose();
+            brush.Dispose();
 
         }
         private void FmodNothing_Paint(object sender, PaintEventArgs e)
