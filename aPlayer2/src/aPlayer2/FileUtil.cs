@@ -24,13 +24,13 @@ namespace aPlayer2
         {
             // The srcPath argument is ignored; files come only from folders already in
             // FolderList. An unreadable folder is skipped, and the later folders are still read.
-            foreach (DirectoryInfo info in this.FolderList)
+            foreach (DirectoryInfo folder in this.FolderList)
             {
                 try
                 {
-                    foreach (FileInfo info2 in info.GetFiles())
+                    foreach (FileInfo file in folder.GetFiles())
                     {
-                        this.FileList.Add(info2.FullName);
+                        this.FileList.Add(file.FullName);
                     }
                 }
                 catch (UnauthorizedAccessException)
@@ -46,9 +46,9 @@ namespace aPlayer2
                 // The folder is added before listing its children, so a folder that denies access
                 // still appears in FolderList, but its subtree is skipped.
                 this.FolderList.Add(srcPath);
-                foreach (DirectoryInfo info in srcPath.GetDirectories())
+                foreach (DirectoryInfo folder in srcPath.GetDirectories())
                 {
-                    this.AddFolders(info);
+                    this.AddFolders(folder);
                 }
             }
             catch (UnauthorizedAccessException)
