@@ -126,7 +126,6 @@ namespace aPlayer2
             FmodSystem.Volume = FmodSystem.Volume;
 
             Images = new ImageList();
-            ComponentResourceManager Resources = new ComponentResourceManager(typeof(frmMain));
             Images.TransparentColor = Color.Transparent;
             Images.Images.Add("Play.bmp", Image.FromHbitmap(Properties.Resources.Play.GetHbitmap()));
             Images.Images.Add("Pause.bmp", Image.FromHbitmap(Properties.Resources.Pause.GetHbitmap()));
@@ -438,7 +437,7 @@ namespace aPlayer2
 
         private void CollectionAddToPlaylistToolStripMenuItem_Click(object sender, EventArgs e)
         {
-            if (aPlayer2.frmMain.FilesCollection.treeCollection.SelectedNode != null)
+            if (FilesCollection.treeCollection.SelectedNode != null)
             {
                 if (CurrentPlaylist == CollectionView)
                 {
@@ -513,7 +512,7 @@ namespace aPlayer2
         /// </summary>
         private void contextMenuStripPlaylists_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {
-            ActivatePlaylist(new Point(Control.MousePosition.X, Control.MousePosition.Y));
+            ActivatePlaylist(Control.MousePosition);
             followCursorToolStripMenuItem1.Checked = CurrentPlaylist.FollowCursor;
             randomToolStripMenuItem1.Checked = CurrentPlaylist.Shuffle;
             showGroupsToolStripMenuItem1.Checked = CurrentPlaylist.ShowGroups;
@@ -804,7 +803,7 @@ namespace aPlayer2
         {
             // With no node selected there is nothing to add, and no playlist is made.
             if (Node == null) return;
-            FilesCollection.AddToPlaylist(CreatePlaylist(Node.Text, true) as PlayList, Node);
+            FilesCollection.AddToPlaylist(CreatePlaylist(Node.Text, true), Node);
             tabPlaylists.SelectedTab = tabPlaylists.TabPages[tabPlaylists.TabCount - 1];
         }
 
@@ -959,8 +958,7 @@ namespace aPlayer2
         /// </summary>
         private void FmodSystem_VolumeChanged()
         {
-            int V = (int)(FmodSystem.Volume * 100);
-            trackVolume.Position = V;
+            trackVolume.Position = (int)(FmodSystem.Volume * 100);
         }
 
         private void followCursorToolStripMenuItem_Click(object sender, EventArgs e)
@@ -1993,20 +1991,20 @@ namespace aPlayer2
             System.Windows.Forms.Timer PositionTimer = (System.Windows.Forms.Timer)sender;
             ToolStripProgressBar P = (ToolStripProgressBar)PositionTimer.Tag;
 
-            Point MousePostion = P.ProgressBar.PointToClient(new Point(Control.MousePosition.X, Control.MousePosition.Y));
+            Point MousePoint = P.ProgressBar.PointToClient(Control.MousePosition);
 
             // The bar's Tag is the "mouse held" flag set by MouseDown and cleared by MouseUp. When
             // it is cleared, the timer stops itself on its next tick.
             if ((bool)P.Tag)
             {
-                NewPosition = (int)(((float)MousePostion.X / (float)P.Width) * CurrentTrackLength);
+                NewPosition = (int)(((float)MousePoint.X / P.Width) * CurrentTrackLength);
 
                 // A result at or left of the bar start, or past its end, leaves the position
                 // unchanged.
                 if (NewPosition > 0 && NewPosition <= CurrentTrackLength)
                 {
                     FmodSystem.Position = NewPosition;
-                    P.Value = (int)(((float)NewPosition / (float)CurrentTrackLength) * 100);
+                    P.Value = (int)(((float)NewPosition / CurrentTrackLength) * 100);
                 }
             }
             else
@@ -2172,18 +2170,18 @@ namespace aPlayer2
         /// Playing an item makes its owning list the active playlist, so next and previous follow
         /// the list the user played from rather than the visible tab.
         /// </summary>
-        private void PlayTrack(PlayList.PlayListItem Index)
+        private void PlayTrack(PlayList.PlayListItem Track)
         {
-            if (Index != null)
+            if (Track != null)
             {
-                // Index.ListView is cast to PlayList, so items must come from a PlayList;
+                // Track.ListView is cast to PlayList, so items must come from a PlayList;
                 // CollectionView is passed here too through its PlayTrack event.
-                ActivePlaylist = (PlayList)Index.ListView;
-                ActivePlaylist.CurrentTrack = Index;
+                ActivePlaylist = (PlayList)Track.ListView;
+                ActivePlaylist.CurrentTrack = Track;
                 // CurrentTrackInfo must be set before QueueTrack, because LoadedTrack reads it
                 // once FMOD has loaded the file.
-                CurrentTrackInfo = ActivePlaylist.FileInfo(Index);
-                FmodSystem.QueueTrack(Index.FileName);
+                CurrentTrackInfo = ActivePlaylist.FileInfo(Track);
+                FmodSystem.QueueTrack(Track.FileName);
             }
         }
 
@@ -2247,13 +2245,12 @@ namespace aPlayer2
         }
 
         /// <summary>
-        /// The parameter is true when the panel should be shown; it sets the menu check and
-        /// un-collapses the bottom panel.
+        /// Shows the bottom panel when Shown is true, and sets the menu check to match.
         /// </summary>
-        private void ShowPanel(bool Collapsed)
+        private void ShowPanel(bool Shown)
         {
-            showPanelToolStripMenuItem.Checked = Collapsed;
-            splitContainerPlaylist.Panel2Collapsed = !Collapsed;
+            showPanelToolStripMenuItem.Checked = Shown;
+            splitContainerPlaylist.Panel2Collapsed = !Shown;
         }
 
         private void showPanelToolStripMenuItem_Click(object sender, EventArgs e)
@@ -2695,13 +2692,13 @@ namespace aPlayer2
                                 L.Text = Description;
                             }
 
-                            ToolStripProgressBar NewProgressbar = (ToolStripProgressBar)Parameters[1];
+                            ToolStripProgressBar Progressbar = (ToolStripProgressBar)Parameters[1];
 
                             // Values at or above Maximum (100 by default) are skipped rather than
                             // clamped, so a bar never shows 100 through this path.
-                            if (Progress < NewProgressbar.Maximum)
+                            if (Progress < Progressbar.Maximum)
                             {
-                                NewProgressbar.Value = Progress;
+                                Progressbar.Value = Progress;
                             }
                         }
                     }
