@@ -37,8 +37,7 @@ namespace aPlayer2
             // the control.
             NewPage.Location = new Point(ButtonStrip.Width, 0);
             NewPage.Size = new Size(Width - ButtonStrip.Width, Height);
-            NewPage.Anchor = (AnchorStyles)(AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Bottom | AnchorStyles.Right);
-            NewPage.Button = NewButton;
+            NewPage.Anchor = AnchorStyles.Top | AnchorStyles.Left | AnchorStyles.Bottom | AnchorStyles.Right;
             NewButton.Click += Button_Click;
             SelectPage(NewPage);
 
