@@ -182,21 +182,17 @@ namespace aPlayerFunctions
 
 		private void ChangeSpectrumBands (object sender, EventArgs e)
 		{
-			MenuItem MenuItem = null;
-			
-			MenuItem = (MenuItem) sender;
+			MenuItem MenuItem = (MenuItem) sender;
 			SPECTRUM_BANDS = Int32.Parse (MenuItem.Tag.ToString ());
 		}
 		
 		private void ContextMenu_Popup (object sender, EventArgs e)
 		{
-			ContextMenu menu = null;
-		
-			menu = (ContextMenu) sender;
+			ContextMenu menu = (ContextMenu) sender;
 
 			// Seven items match the seven band counts created in InitializeComponent.
-			for (uint i = 0; i < 7; i++)
-				menu.MenuItems[(int) i].Checked = (Int32.Parse(menu.MenuItems[(int) i].Tag.ToString ()) == SPECTRUM_BANDS);
+			for (int i = 0; i < 7; i++)
+				menu.MenuItems[i].Checked = (Int32.Parse(menu.MenuItems[i].Tag.ToString ()) == SPECTRUM_BANDS);
 		}
 
 		private void PaintSpectrum (PaintEventArgs e)
@@ -292,14 +288,12 @@ namespace aPlayerFunctions
 					RectangleF rcGrad = new RectangleF (0, 0, this.Width, this.Height);
 				
 					Brush = new LinearGradientBrush (rcGrad, StartColor, EndColor, LinearGradientMode.Vertical);
-					Color c = this.ForeColor;
-					Pen = new Pen (c);
+					Pen = new Pen (this.ForeColor);
 					PaintVisualization = new VisualizationHandler(PaintSpectrum);
 					break;
 			
 				case VisualizationTypes.SCOPE:
-					Color colour = this.ForeColor;
-					Brush = new System.Drawing.SolidBrush (colour);
+					Brush = new System.Drawing.SolidBrush (this.ForeColor);
 					PaintVisualization = new VisualizationHandler(PaintScope);
 					break;
 
