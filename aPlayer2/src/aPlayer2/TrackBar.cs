@@ -6,7 +6,7 @@ using System.Drawing.Drawing2D;
 namespace aPlayer2
 {
 	/// <summary>
-	/// Painting and position math go through delegates that the Orientation and DrawGradiant
+	/// Painting and position math go through delegates that the Orientation and DrawGradient
 	/// setters swap, so each orientation has its own rectangle, line and brush.
 	/// </summary>
 	public class TrackBar : UserControl
@@ -38,28 +38,28 @@ namespace aPlayer2
 			this.DoubleBuffered = true;
 			this.SetStyle(ControlStyles.UserPaint | ControlStyles.AllPaintingInWmPaint | ControlStyles.OptimizedDoubleBuffer, true);
 			// Orientation must be set before the first paint because it assigns the rectangle,
-			// position and line delegates. DrawGradiant then picks GetBrush.
+			// position and line delegates. DrawGradient then picks GetBrush.
 			Orientation = System.Windows.Forms.Orientation.Horizontal;
-			DrawGradiant = false;
+			DrawGradient = false;
 		}
 		#endregion
 		#region Methods
 		
-		private Brush GetGradiantBrush(LinearGradientMode Mode)
+		private Brush GetGradientBrush(LinearGradientMode Mode)
 		{
 			// The gradient spans the whole client area, so the filled part shows only its share of
 			// the fade to transparent.
 			return new LinearGradientBrush(this.ClientRectangle, Properties.Settings.Default.ForeColor, Color.Transparent, Mode);
 		}
 		
-		private Brush GetHorizontalGradiantBrush()
+		private Brush GetHorizontalGradientBrush()
 		{
-			return GetGradiantBrush(LinearGradientMode.Horizontal);
+			return GetGradientBrush(LinearGradientMode.Horizontal);
 		}
 		
-		private Brush GetVerticalGradiantBrush()
+		private Brush GetVerticalGradientBrush()
 		{
-			return GetGradiantBrush(LinearGradientMode.Vertical);
+			return GetGradientBrush(LinearGradientMode.Vertical);
 		}
 		
 		private Point[] HorizontalLine()
@@ -220,15 +220,15 @@ namespace aPlayer2
 		#endregion
 		#region Properties
 		
-		public bool DrawGradiant {
-			get { return _DrawGradiant; }
+		public bool DrawGradient {
+			get { return _DrawGradient; }
 			set {
-				_DrawGradiant = value;
-				if (DrawGradiant) {
+				_DrawGradient = value;
+				if (DrawGradient) {
 					if (Orientation == System.Windows.Forms.Orientation.Vertical) {
-						GetBrush = GetVerticalGradiantBrush;
+						GetBrush = GetVerticalGradientBrush;
 					} else {
-						GetBrush = GetHorizontalGradiantBrush;
+						GetBrush = GetHorizontalGradientBrush;
 					}
 				} else {
 					GetBrush = GetSolidBrush;
@@ -265,7 +265,7 @@ namespace aPlayer2
 				}
 				// Reassigning reruns the setter so the gradient direction follows the new
 				// orientation.
-				DrawGradiant = DrawGradiant;
+				DrawGradient = DrawGradient;
 			}
 		}
 		
@@ -297,7 +297,7 @@ namespace aPlayer2
 		#endregion
 		#region Fields
 		
-		private bool _DrawGradiant;
+		private bool _DrawGradient;
 		private int _Maximum;
 		private Orientation _Orientation;
 		/// <summary>
