@@ -18,7 +18,7 @@ namespace aPlayer2 {
             public int ViewPosition;
             public int Selection;
         }
-        // A dictionary of the previously disvited directories
+        // A dictionary of the previously visited directories
         private Dictionary<string, FileBrowserView> browserViews;
         /// <summary>
         /// Null means the drive list is shown.
